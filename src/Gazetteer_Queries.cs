@@ -1,0 +1,833 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+
+namespace DiversityGazetteer
+{
+    public partial class Gazetteer
+    {
+        #region Database check, update and version
+        private int CheckDatabaseVersion()
+        {
+            string Query = "select dbo.Version()";
+            System.Data.SqlClient.SqlConnection conn = new System.Data.SqlClient.SqlConnection(DiversityWorkbench.Settings.ConnectionString);
+            System.Data.SqlClient.SqlCommand tableCommand = new System.Data.SqlClient.SqlCommand(Query, conn);
+            int iVersion = 0;
+            try
+            {
+                conn.Open();
+                string strVersion = tableCommand.ExecuteScalar().ToString();
+                string[] Versions = strVersion.Split('.');
+                for (int i = 0; i < Versions.Length; i++)
+                    iVersion = iVersion * 100 + Convert.ToInt32(Versions[i]);
+                conn.Close();
+            }
+            catch
+            {
+            }
+            return iVersion;
+        }
+
+        private bool UpdateDatabase()
+        {
+            string strDBVersion = "";
+            string Query = "select dbo.Version()";
+            System.Data.SqlClient.SqlConnection conn = new System.Data.SqlClient.SqlConnection(DiversityWorkbench.Settings.ConnectionString);
+            System.Data.SqlClient.SqlCommand tableCommand = new System.Data.SqlClient.SqlCommand(Query, conn);
+            try
+            {
+                conn.Open();
+                strDBVersion = tableCommand.ExecuteScalar().ToString();
+                conn.Close();
+            }
+            catch
+            {
+            }
+            strDBVersion = strDBVersion.Replace(".", "").Replace("/", "");
+            string strResourceVersion = DiversityGazetteer.Properties.Resources.DatabaseVersion;
+            strResourceVersion = strResourceVersion.Replace(".", "").Replace("/", "");
+            System.Collections.Generic.Dictionary<string, string> DictionaryUpdates = new Dictionary<string, string>();
+            System.Globalization.CultureInfo Culture = new System.Globalization.CultureInfo("en-US");
+            System.Resources.ResourceSet ResourceStatements = DiversityGazetteer.Properties.Resources.ResourceManager.GetResourceSet(Culture, true, true);
+            if (ResourceStatements != null)
+            {
+                System.Collections.IDictionaryEnumerator StatementEnumerator = ResourceStatements.GetEnumerator();
+                while (StatementEnumerator.MoveNext())
+                {
+                    if (StatementEnumerator.Entry.Value is string && StatementEnumerator.Key.ToString().StartsWith("DiversityGazetteerUpdate_"))
+                    {
+                        DictionaryUpdates.Add(StatementEnumerator.Key.ToString(), StatementEnumerator.Value.ToString());
+                    }
+                }
+            }
+            if (DictionaryUpdates.Count > 0)
+            {
+                DiversityWorkbench.FormUpdateDatabase FormUpdate = new DiversityWorkbench.FormUpdateDatabase(
+                    DiversityWorkbench.Settings.DatabaseName,
+                    DiversityGazetteer.Properties.Resources.DatabaseVersion,
+                    DiversityWorkbench.Settings.ConnectionString,
+                    DictionaryUpdates,
+                    System.Windows.Forms.Application.StartupPath + "\\DiversityDescriptions.chm");
+                FormUpdate.ShowDialog();
+                return true;
+            }
+            else
+            {
+                System.Windows.Forms.MessageBox.Show("Upgrade resources are missing");
+            }
+            return true;
+        }
+
+        private void UpdateHierarchyCacheQuery()
+        {
+            try
+            {
+                string strQueryUpdate = StrQueryUpdateHierarchyCache;
+                m_DatabaseQuery.QueryTimeout = 5000;
+                m_DatabaseQuery.Query(strQueryUpdate);
+                strQueryUpdate = StrQueryUpdateHierarchyCacheAddHierarchyList;
+                m_DatabaseQuery.Query(strQueryUpdate);
+                m_WpfControl.DoEvents();
+            }
+            catch (Exception ex)
+            {
+                SetError(ex, ex.ToString() + " - " + ex.Message);
+            }
+        }
+
+        private bool HierarchyContinentIncluded()
+        {
+            try
+            {
+                int i = 0;
+                string result = DiversityWorkbench.FormFunctions.SqlExecuteScalar(StrQueryHierarchyContinentsIncluded, false);
+                if ((int.TryParse(result, out i) && i == 1) || result.ToLower() == "true")
+                    return true;
+                else
+                    return false;
+            }
+            catch (Exception ex)
+            {
+                SetError(ex, ex.ToString() + " - " + ex.Message);
+                return false;
+            }
+        }
+
+        private void Hierarchy_IncludeContinent()
+        {
+            try
+            {
+                string strQueryUpdate = StrQuerySetHierarchyIncludeContinent;
+                m_DatabaseQuery.QueryTimeout = 5;
+                m_DatabaseQuery.Query(strQueryUpdate);
+                m_WpfControl.DoEvents();
+            }
+            catch (Exception ex)
+            {
+                SetError(ex, ex.ToString() + " - " + ex.Message);
+            }
+        }
+
+        private void Hierarchy_ExcludeContinent()
+        {
+            try
+            {
+                string strQueryUpdate = StrQuerySetHierarchyExcludeContinent;
+                m_DatabaseQuery.QueryTimeout = 5;
+                m_DatabaseQuery.Query(strQueryUpdate);
+                m_WpfControl.DoEvents();
+            }
+            catch (Exception ex)
+            {
+                SetError(ex, ex.ToString() + " - " + ex.Message);
+            }
+        }
+        #endregion
+
+        #region Hierachy
+        private void SearchSuperiorNamesList(string nameID)
+        {
+            try
+            {
+                m_NameID = nameID;
+                bool bUseParents = true;
+                string Query = string.Format(StrQueryNameSuperiorList, nameID, (bUseParents == true) ? "" : " DESC");
+                m_DataSet = m_DatabaseQuery.Query(Query);
+                if (m_DataSet.Tables.Count > 0 && m_DataSet.Tables[0].Rows.Count > 1)
+                {
+                    listBoxHierarchy.Visibility = System.Windows.Visibility.Visible;
+                    buttonRemoveParent.IsEnabled = true;
+                    buttonRemoveParent.Opacity = 1;
+                    listBoxHierarchy.Items.Clear();
+                    foreach (System.Data.DataRow r in m_DataSet.Tables[0].Rows)
+                    {
+                        System.Windows.Controls.ListBoxItem Item = new System.Windows.Controls.ListBoxItem();
+                        GazetteerItem NameItem = new GazetteerItem();
+                        NameItem.Latitude = 999;
+                        NameItem.Longitude = 999;
+                        NameItem.Name = r[1].ToString();
+                        NameItem.PlaceType = r[2].ToString();
+                        NameItem.NameID = (int)r[3];
+                        NameItem.PlaceID = (int)r[4];
+                        try
+                        {
+                            NameItem.LanguageCode = r[5].ToString();
+                        }
+                        catch
+                        {
+                        }
+                        Item.Content = NameItem.Name;
+                        Item.DataContext = NameItem;
+                        listBoxHierarchy.Items.Add(Item);
+                    }
+                }
+                else
+                {
+                    listBoxHierarchy.Visibility = System.Windows.Visibility.Collapsed;
+                    buttonRemoveParent.IsEnabled = false;
+                    buttonRemoveParent.Opacity = 0.5;
+                }
+                Query = string.Format(StrQueryNameHierarchyList, nameID);
+                m_DataSet = m_DatabaseQuery.Query(Query);
+                if (m_DataSet.Tables.Count > 0 && m_DataSet.Tables[0].Rows.Count > 0)
+                {
+                    textBoxHierarchyList.Visibility = System.Windows.Visibility.Visible;
+                    foreach (System.Data.DataRow r in m_DataSet.Tables[0].Rows)
+                    {
+                        textBoxHierarchyList.Text = (string)r[0];
+                    }
+                }
+                else
+                    textBoxHierarchyList.Visibility = System.Windows.Visibility.Collapsed;
+                int placeID = 0;
+                Query = string.Format(StrQueryNamePlaceID, nameID);
+                m_DataSet = m_DatabaseQuery.Query(Query);
+                if (m_DataSet.Tables.Count == 1 && m_DataSet.Tables[0].Rows.Count == 1)
+                {
+                    foreach (System.Data.DataRow r in m_DataSet.Tables[0].Rows)
+                    {
+                        placeID = (int)r[0];
+                    }
+                    Query = string.Format(StrQueryNameInferiorList, placeID);
+                    m_DataSet = m_DatabaseQuery.Query(Query);
+                    if (m_DataSet.Tables.Count > 0 && m_DataSet.Tables[0].Rows.Count > 0)
+                    {
+                        listBoxHierarchyBelow.Visibility = System.Windows.Visibility.Visible;
+                        listBoxHierarchyBelow.Items.Clear();
+                        foreach (System.Data.DataRow r in m_DataSet.Tables[0].Rows)
+                        {
+                            System.Windows.Controls.ListBoxItem Item = new System.Windows.Controls.ListBoxItem();
+                            GazetteerItem li = new GazetteerItem();
+                            li.Latitude = 999;
+                            li.Longitude = 999;
+                            li.Name = r[0].ToString();
+                            li.PlaceType = r[1].ToString();
+                            li.NameID = (int)r[2];
+                            li.PlaceID = (int)r[3];
+                            try
+                            {
+                                li.LanguageCode = r[4].ToString();
+                            }
+                            catch
+                            {
+                            }
+                            try
+                            {
+                                li.Latitude = (double)r[5];
+                            }
+                            catch { }
+                            try
+                            {
+                                li.Longitude = (double)r[6];
+                            }
+                            catch { }
+                            if (li.Latitude != 999 && li.Longitude != 999)
+                            {
+                                WpfSamplingPlotPage.GeoObject GO = default(WpfSamplingPlotPage.GeoObject);
+                                GO = CreateGeoObject(li.NameID.ToString(), li.Name, r[7].ToString());
+                                li.Geo = GO;
+                            }
+                            Item.Content = "- " + li.Name;
+                            Item.DataContext = li;
+                            listBoxHierarchyBelow.Items.Add(Item);
+                        }
+                    }
+                    else
+                        listBoxHierarchyBelow.Visibility = System.Windows.Visibility.Collapsed;
+                }
+                if (listBoxHierarchy.Visibility == System.Windows.Visibility.Visible
+                    || textBoxHierarchyList.Visibility == System.Windows.Visibility.Visible
+                    || listBoxHierarchyBelow.Visibility == System.Windows.Visibility.Visible
+                    )
+                    stackPanelHierarchy.Visibility = System.Windows.Visibility.Visible;
+                else
+                    stackPanelHierarchy.Visibility = System.Windows.Visibility.Collapsed;
+            }
+            catch (Exception ex)
+            {
+                SetError(ex, ex.ToString() + " - " + ex.Message);
+            }
+        }
+        #endregion
+
+        #region Remarks
+        private void SearchNotes(string nameID, string placeID)
+        {
+            string Query = string.Format(StrQueryGetNameNotes, nameID);
+            m_DataSet = m_DatabaseQuery.Query(Query);
+            if (m_DataSet.Tables.Count > 0 && m_DataSet.Tables[0].Rows.Count > 0)
+            {
+                foreach (System.Data.DataRow r in m_DataSet.Tables[0].Rows)
+                {
+                    textBoxNotesName.Text = (string)r[0];
+                }
+            }
+            else
+                textBoxNotesName.Text = string.Empty;
+            Query = string.Format(StrQueryGetPlaceNotes, placeID);
+            m_DataSet = m_DatabaseQuery.Query(Query);
+            if (m_DataSet.Tables.Count > 0 && m_DataSet.Tables[0].Rows.Count > 0)
+            {
+                foreach (System.Data.DataRow r in m_DataSet.Tables[0].Rows)
+                {
+                    textBoxNotesPlace.Text = (string)r[0];
+                }
+            }
+            else
+                textBoxNotesPlace.Text = string.Empty;
+        }
+        #endregion
+
+        #region Insert and update
+        private bool SetupInsertQuery(string identifier, string placeName, string geography)
+        {
+            if (placeName == string.Empty)
+            {
+                SetError(null, DiversityGazetteer.Properties.Resources.ErrMissingPlaceName);
+                return false;
+            }
+            if (geography == string.Empty)
+            {
+                SetError(null, DiversityGazetteer.Properties.Resources.ErrMissingPlaceGeography);
+                return false;
+            }
+            string[] GeographyPair = { "Geography", "" };
+            string[] PlaceTypePair = { "PlaceType", "" };
+            string[] PlaceIDPair = { "PlaceID", "" };
+            string[] NameIDPair = { "NameID", "" };
+            string[] NamePair = { "Name", "" };
+            string[] ExternalNameIDPair = { "ExternalNameID", "" };
+            string[] LanguageCodePair = { "LanguageCode", "" };
+            string[] ProjectIDPair = { "ProjectID", "" };
+            try
+            {
+                m_DatabaseQuery.m_Queries.Clear();
+                DiversityDatabaseQuery.Query Query = new DiversityDatabaseQuery.Query();
+                Query.InsertIntoAddTable = "GeoPlace";
+                GeographyPair[1] = string.Format("geography::STGeomFromText('{0}', 4326)", geography.Replace("'", "''"));
+                Query.InsertIntoAddAssignment = GeographyPair;
+                string PlaceType = (string)(comboBoxInfoPlaceType.SelectedItem as System.Windows.Controls.ComboBoxItem).DataContext;
+                if (PlaceType == string.Empty)
+                {
+                    SetError(null, DiversityGazetteer.Properties.Resources.ErrMissingPlaceType);
+                    return false;
+                }
+                PlaceTypePair[1] = string.Format("'{0}'", PlaceType);
+                Query.InsertIntoAddAssignment = PlaceTypePair;
+                DiversityDatabaseQuery.Query qsi = new DiversityDatabaseQuery.Query();
+                qsi.SelectAddOption = "SCOPE_IDENTITY() AS [SCOPE_IDENTITY]";
+                m_DatabaseQuery.m_Queries.Add(Query);
+                m_DatabaseQuery.m_Queries.Add(qsi);
+                m_DataSet = m_DatabaseQuery.Query();
+                if (m_DataSet.Tables.Count <= 0)
+                {
+                    SetError(null, string.Format(DiversityGazetteer.Properties.Resources.ErrInsertQueryFailed, placeName));
+                    return false;
+                }
+                int PlaceID = Convert.ToInt32(m_DataSet.Tables[0].Rows[0][0]);
+                m_DatabaseQuery.m_Queries.Clear();
+                Query = new DiversityDatabaseQuery.Query();
+                Query.InsertIntoAddTable = "GeoName";
+                PlaceIDPair[1] = PlaceID.ToString();
+                Query.InsertIntoAddAssignment = PlaceIDPair;
+                NamePair[1] = string.Format("N'{0}'", placeName.Replace("'", "' + char(39) + '"));
+                Query.InsertIntoAddAssignment = NamePair;
+                ExternalNameIDPair[1] = string.Format("N'{0}'", identifier.Replace("'", "' + char(39) + '"));
+                Query.InsertIntoAddAssignment = ExternalNameIDPair;
+                string LanguageCode = (string)(comboBoxInfoLanguage.SelectedItem as System.Windows.Controls.ComboBoxItem).DataContext;
+                if (LanguageCode == string.Empty)
+                {
+                    SetError(null, DiversityGazetteer.Properties.Resources.ErrMissingLanguage);
+                    return false;
+                }
+                LanguageCodePair[1] = string.Format("'{0}'", LanguageCode);
+                Query.InsertIntoAddAssignment = LanguageCodePair;
+
+                m_DatabaseQuery.m_Queries.Add(Query);
+                m_DatabaseQuery.m_Queries.Add(qsi);
+                m_DataSet = m_DatabaseQuery.Query();
+                if (m_DataSet.Tables.Count <= 0)
+                {
+                    SetError(null, string.Format(DiversityGazetteer.Properties.Resources.ErrInsertQueryFailed, placeName));
+                    return false;
+                }
+                int NameID = Convert.ToInt32(m_DataSet.Tables[0].Rows[0][0]);
+                m_DatabaseQuery.m_Queries.Clear();
+                SetNameAsPreferred(NameID, PlaceID);
+                foreach (System.Windows.Controls.ListBoxItem ListItem in this.listBoxProjects.Items)
+                {
+                    m_DatabaseQuery.m_Queries.Clear();
+                    LanguageCode = ListItem.DataContext.ToString();
+                    if (LanguageCode == string.Empty)
+                        return true;
+                    Query = new DiversityDatabaseQuery.Query();
+                    Query.InsertIntoAddTable = "GeoProject";
+                    NameIDPair[1] = NameID.ToString();
+                    Query.InsertIntoAddAssignment = NameIDPair;
+                    ProjectIDPair[1] = LanguageCode;
+                    Query.InsertIntoAddAssignment = ProjectIDPair;
+                    m_DatabaseQuery.m_Queries.Add(Query);
+                    m_DataSet = m_DatabaseQuery.Query();
+                }
+                return true;
+            }
+            catch (Exception ex)
+            {
+                SetError(ex, ex.ToString() + " - " + ex.Message);
+                return false;
+            }
+        }
+
+        private void UpdateNameEntry(string placeName, string languageCode, string nameId)
+        {
+            string Query = "UPDATE GN SET GN.Name = N'{0}', GN.LanguageCode = '{1}' FROM GeoName GN WHERE (GN.NameID = {2})";
+            try
+            {
+                Query = string.Format(Query, placeName.Replace("'", "' + char(39) + '"), languageCode.Replace("'", "''"), nameId);
+                m_DataSet = m_DatabaseQuery.Query(Query);
+            }
+            catch (Exception ex)
+            {
+                SetError(ex, ex.ToString() + " - " + ex.Message);
+            }
+        }
+
+        private void UpdatePlaceType(string placeType, string placeId)
+        {
+            string Query = "UPDATE GP SET GP.PlaceType = '{0}' FROM GeoPlace GP WHERE (GP.PlaceID = {1})";
+            try
+            {
+                Query = string.Format(Query, placeType.Replace("'", "''"), placeId);
+                m_DataSet = m_DatabaseQuery.Query(Query);
+            }
+            catch (Exception ex)
+            {
+                SetError(ex, ex.ToString() + " - " + ex.Message);
+            }
+        }
+
+        private void UpdatePlaceGeography(string geography, string placeId)
+        {
+            string Query = "UPDATE GP SET GP.Geography = geography::STGeomFromText('{0}', 4326) FROM GeoPlace GP WHERE (GP.PlaceID = {1})";
+            try
+            {
+                Query = string.Format(Query, geography.Replace("'", "''"), placeId);
+                m_DataSet = m_DatabaseQuery.Query(Query);
+            }
+            catch (Exception ex)
+            {
+                SetError(ex, ex.ToString() + " - " + ex.Message);
+            }
+        }
+        #endregion
+
+        #region Hierarchy
+        private void SetHierarchyList(string hierarchyList, string nameId)
+        {
+            try
+            {
+                string Query = string.Empty;
+                if (hierarchyList != string.Empty)
+                {
+                    Query = string.Format(StrQuerySetHierarchyList, hierarchyList.Replace("'", "' + char(39) + '"), nameId);
+                }
+                else
+                {
+                    if (!SetRequest(DiversityGazetteer.Properties.Resources.StrDeleteHierarchyList))
+                        return;
+                    Query = string.Format(StrQueryDeleteHierarchyList, nameId);
+                    textBoxHierarchyList.Visibility = System.Windows.Visibility.Collapsed;
+                }
+                m_DataSet = m_DatabaseQuery.Query(Query);
+            }
+            catch (Exception ex)
+            {
+                SetError(ex, ex.ToString() + " - " + ex.Message);
+            }
+            
+        }
+
+        private void SetNotesName(string notes, string nameId)
+        {
+            try
+            {
+                string Query = string.Empty;
+                if (notes != string.Empty)
+                {
+                    Query = string.Format(StrQuerySetNameNotes, notes.Replace("'", "' + char(39) + '"), nameId);
+                }
+                else
+                {
+                    Query = string.Format(StrQueryDeleteNameNotes, nameId);
+                }
+                m_DataSet = m_DatabaseQuery.Query(Query);
+            }
+            catch (Exception ex)
+            {
+                SetError(ex, ex.ToString() + " - " + ex.Message);
+            }
+        }
+
+        private void SetNotesPlace(string notes, string placeId)
+        {
+            try
+            {
+                string Query = string.Empty;
+                if (notes != string.Empty)
+                {
+                    Query = string.Format(StrQuerySetPlaceNotes, notes.Replace("'", "' + char(39) + '"), placeId);
+                }
+                else
+                {
+                    Query = string.Format(StrQueryDeletePlaceNotes, placeId);
+                }
+                m_DataSet = m_DatabaseQuery.Query(Query);
+            }
+            catch (Exception ex)
+            {
+                SetError(ex, ex.ToString() + " - " + ex.Message);
+            }
+        }
+        #endregion
+
+        #region Delete
+
+        private bool SetupDeleteQuery(string nameID, string placeID)
+        {
+            try
+            {
+                if (placeID == string.Empty || nameID == string.Empty)
+                {
+                    SetError(null, DiversityGazetteer.Properties.Resources.ErrMissingPlaceName);
+                    return false;
+                }
+                string[] TablePairGN = { "GeoName", "GN" };
+                string[] TablePairGP = { "GeoPlace", "GP" };
+                string[] ConditionPair1 = { "GN.PlaceID", "=", "GP.PlaceID" };
+                string[] ConditionPair2 = { "GP.PlaceID", "=", "" };
+                m_DatabaseQuery.m_Queries.Clear();
+                DiversityDatabaseQuery.Query Query = new DiversityDatabaseQuery.Query();
+                Query.SelectAddOption = "COUNT";
+                Query.SelectAddElement = "(*)";
+                Query.FromAddTable = TablePairGN;
+                Query.FromAddTable = TablePairGP;
+                Query.WhereAddOperator = "AND";
+                Query.WhereAddOperation = ConditionPair1;
+                ConditionPair2[2] = placeID;
+                Query.WhereAddOperation = ConditionPair2;
+                m_DatabaseQuery.m_Queries.Add(Query);
+                m_DataSet = m_DatabaseQuery.Query();
+                int iNames = Convert.ToInt32(m_DataSet.Tables[0].Rows[0][0].ToString());
+                if (iNames > 1)
+                    return SetupDeleteNameQuery(nameID);
+                else if (iNames == 1)
+                    return SetupDeletePlaceQuery(placeID);
+                else return false;
+            }
+            catch (Exception ex)
+            {
+                SetError(ex, ex.ToString() + " - " + ex.Message);
+                return false;
+            }
+        }
+
+        private bool SetupDeleteNameQuery(string nameID) 
+        {
+            if (nameID == string.Empty)
+            {
+                SetError(null, DiversityGazetteer.Properties.Resources.ErrMissingPlaceName);
+                return false;
+            }
+            string Message = string.Format(DiversityGazetteer.Properties.Resources.StrDeleteName, this.textBoxNameValue.Text, nameID);
+            if (!SetRequest(Message))
+                return false;
+            string[] TableName = { "[GeoName]", "GN" };
+            string[] Condition = { "GN.NameID", "=", "" };
+            try
+            {
+                m_DatabaseQuery.m_Queries.Clear();
+                DiversityDatabaseQuery.Query Query = new DiversityDatabaseQuery.Query();
+                Query.DeleteAddTable = TableName[1];
+                Query.FromAddTable = TableName;
+                Condition[2] = nameID;
+                Query.WhereAddOperation = Condition;
+                m_DatabaseQuery.m_Queries.Add(Query);
+                m_DataSet = m_DatabaseQuery.Query();
+                return true;
+            }
+            catch (Exception ex)
+            {
+                SetError(ex, ex.ToString() + " - " + ex.Message);
+                return false;
+            }
+        }
+
+        private bool SetupDeletePlaceQuery(string placeID)
+        {
+            if (placeID == string.Empty)
+            {
+                SetError(null, DiversityGazetteer.Properties.Resources.ErrMissingPlaceName);
+                return false;
+            }
+            if (!SetRequest(DiversityGazetteer.Properties.Resources.StrDeletePlace))
+                return false;
+            string[] TableName = { "[GeoPlace]", "GP" };
+            string[] Condition = { "GP.PlaceID", "=", "" };
+            try
+            {
+                m_DatabaseQuery.m_Queries.Clear();
+                DiversityDatabaseQuery.Query Query = new DiversityDatabaseQuery.Query();
+                Query.DeleteAddTable = TableName[1];
+                Query.FromAddTable = TableName;
+                Condition[2] = placeID;
+                Query.WhereAddOperation = Condition;
+                m_DatabaseQuery.m_Queries.Add(Query);
+                m_DataSet = m_DatabaseQuery.Query();
+                return true;
+            }
+            catch (Exception ex)
+            {
+                SetError(ex, ex.ToString() + " - " + ex.Message);
+                return false;
+            }
+        }
+        #endregion
+
+        #region Projects
+        private void SaveProjectSettings(string nameID)
+        {
+            // Delete Project entries
+            string Query = "DELETE GP FROM [GeoProject] GP WHERE (GP.ProjectID = {0}) AND (GP.NameID = {1})";
+            foreach (System.Windows.Controls.ListBoxItem LI in this.listBoxOtherProjects.Items)
+            {
+                try
+                {
+                    int ProjectID = (int)LI.DataContext;
+                    m_DatabaseQuery.Query(string.Format(Query, ProjectID, nameID));
+                }
+                catch { }
+            }
+            foreach (System.Windows.Controls.ListBoxItem LI in this.listBoxProjects.Items)
+            {
+                try
+                {
+                    int ProjectID = (int)LI.DataContext;
+                    m_DatabaseQuery.Query(string.Format(Query, ProjectID, nameID));
+                }
+                catch { }
+            }
+            // insert new entries
+            Query = "INSERT INTO GeoProject (ProjectID,NameID) VALUES ({0},{1})";
+            foreach (System.Windows.Controls.ListBoxItem LI in this.listBoxProjects.Items)
+            {
+                try
+                {
+                    int ProjectID = (int)LI.DataContext;
+                    m_DatabaseQuery.Query(string.Format(Query, ProjectID, nameID));
+                }
+                catch { }
+            }
+        }
+        #endregion
+        #region Queries
+
+        private DataSet SetupQuery(QueryType queryType)
+        {
+            string[] TablePairGN = { "GeoName", "GN" };
+            string[] TablePairGP = { "GeoPlace", "GP" };
+            string[] ConditionPair1 = { "GN.NameID", ">", "0" };
+            string[] ConditionPair2 = { "GP.PlaceID", "=", "GN.PlaceID" };
+            string[] OrderPair = { "GN.NameID", "" };
+            m_DatabaseQuery.m_Queries.Clear();
+            DiversityDatabaseQuery.Query Query = new DiversityDatabaseQuery.Query();
+            switch (queryType)
+            {
+                case QueryType.Count:
+                    Query.SelectAddOption = "COUNT";
+                    Query.SelectAddElement = "(*)";
+                    break;
+                case QueryType.Places:
+                    Query.SelectAddOption = "TOP";
+                    Query.SelectAddOption = m_NumberOfResults.ToString();
+                    Query.SelectAddElement = "GN.Name";
+                    Query.SelectAddElement = "GP.Geography";
+                    Query.SelectAddElement = "GP.PlaceType";
+                    Query.SelectAddElement = "GN.NameID";
+                    Query.SelectAddElement = "GN.PlaceID";
+                    Query.SelectAddElement = "GP.Geography.EnvelopeCenter().Lat AS Latitude";
+                    Query.SelectAddElement = "GP.Geography.EnvelopeCenter().Long AS Longitude";
+                    Query.SelectAddElement = "GN.LanguageCode";
+                    ConditionPair1[2] = m_LastNameIdShown.ToString();
+                    Query.OrderByAddOrder = OrderPair;
+                    break;
+                case QueryType.PlacesDesc:
+                    Query.SelectAddOption = "TOP";
+                    Query.SelectAddOption = m_NumberOfResults.ToString();
+                    Query.SelectAddElement = "GN.Name";
+                    Query.SelectAddElement = "GP.Geography";
+                    Query.SelectAddElement = "GP.PlaceType";
+                    Query.SelectAddElement = "GN.NameID";
+                    Query.SelectAddElement = "GN.PlaceID";
+                    Query.SelectAddElement = "GP.Geography.EnvelopeCenter().Lat AS Latitude";
+                    Query.SelectAddElement = "GP.Geography.EnvelopeCenter().Long AS Longitude";
+                    Query.SelectAddElement = "GN.LanguageCode";
+                    ConditionPair1[1] = "<";
+                    ConditionPair1[2] = m_FirstNameIdShown.ToString();
+                    OrderPair[1] = "DESC";
+                    Query.OrderByAddOrder = OrderPair;
+                    break;
+            }
+            Query.FromAddTable = TablePairGN;
+            Query.FromAddTable = TablePairGP;
+            Query.WhereAddOperator = "AND";
+            Query.WhereAddOperation = ConditionPair2;
+            Query.WhereAddOperation = ConditionPair1;
+            SetupQuerySearch(Query);
+            SetupQueryCoords(Query);
+            SetupQueryPlace(Query);
+            SetupQueryProject(Query);
+            SetupQueryLanguage(Query);
+            SetupQueryPlaceID(Query);
+            SetupQueryNameID(Query);
+            m_DatabaseQuery.m_Queries.Add(Query);
+            return m_DatabaseQuery.Query();
+        }
+
+        private void SetupQuerySearch(DiversityDatabaseQuery.Query query)
+        {
+            string[] Condition1 = { "GN.Name", "", "" };
+            if (this.gridQuerySearch.Visibility == System.Windows.Visibility.Visible)
+            {
+                if ((string)this.labelCondSearch.Content == "~")
+                {
+                    Condition1[1] = "LIKE";
+                    Condition1[2] = string.Format("N'%{0}%'", this.textBoxSearch.Text.Replace("'", "' + char(39) + '"));
+                }
+                else
+                {
+                    Condition1[1] = (string)this.labelCondSearch.Content;
+                    Condition1[2] = string.Format("N'{0}'", this.textBoxSearch.Text.Replace("'", "' + char(39) + '"));
+                }
+                query.WhereAddOperation = Condition1;
+            }
+        }
+
+        private void SetupQueryCoords(DiversityDatabaseQuery.Query query)
+        {
+            string[] VariablePair = { "@g", "geography" };
+            string[] VariableConditionPair = { "@g", "=", "geography::STGeomFromText('POINT ({0} {1})', 4326)" };
+            string[] DistanceConditionPair = { "GP.Geography.STDistance(@g)", "", "" };
+            if (this.gridQueryCoords.Visibility == System.Windows.Visibility.Visible
+                && this.textBoxLon.Text.Length > 0 && this.textBoxLat.Text.Length > 0)
+            {
+                DiversityDatabaseQuery.Query QueryDeclareVariable = new DiversityDatabaseQuery.Query();
+                QueryDeclareVariable.DeclareAddDeclaration = VariablePair;
+                m_DatabaseQuery.m_Queries.Add(QueryDeclareVariable);
+                DiversityDatabaseQuery.Query QuerySetVariable = new DiversityDatabaseQuery.Query();
+                VariableConditionPair[2] = string.Format(VariableConditionPair[2], this.textBoxLon.Text.Replace("'", "''"), this.textBoxLat.Text.Replace("'", "''"));
+                QuerySetVariable.SetAddAssignment = VariableConditionPair;
+                m_DatabaseQuery.m_Queries.Add(QuerySetVariable);
+                double dDistance = Convert.ToDouble("1", System.Globalization.CultureInfo.InvariantCulture);
+                if (this.textBoxDist.Text != string.Empty)
+                    dDistance = Convert.ToDouble(this.textBoxDist.Text, System.Globalization.CultureInfo.InvariantCulture);
+                DistanceConditionPair[1] = (string)this.labelCondDistance.Content;
+                DistanceConditionPair[2] = ((dDistance * 1000)).ToString("F2", System.Globalization.CultureInfo.InvariantCulture);
+                query.WhereAddOperation = DistanceConditionPair;
+            }
+        }
+
+        private void SetupQueryPlace(DiversityDatabaseQuery.Query query)
+        {
+            string[] Condition = { "(GP.PlaceType", "", "" };
+            if (this.gridQueryPlace.Visibility == System.Windows.Visibility.Visible && this.comboBoxPlace.SelectedIndex != 0)
+            {
+                Condition[1] = (string)this.labelCondPlace.Content;
+                Condition[2] = string.Format("'{0}'", (this.comboBoxPlace.SelectedItem as System.Windows.Controls.ComboBoxItem).DataContext);
+                if( this.m_DatabaseVersion > 10021)
+                {
+                    Condition[2] += " OR GP.PlaceID in (SELECT PlaceID FROM GeoPlaceType where PlaceType "
+                        + Condition[1] + string.Format(" '{0}'", (this.comboBoxPlace.SelectedItem as System.Windows.Controls.ComboBoxItem).DataContext) + ")";
+                }
+                Condition[2] += ")";
+                query.WhereAddOperation = Condition;
+            }
+        }
+
+        private void SetupQueryProject(DiversityDatabaseQuery.Query query)
+        {
+            string[] TablePair = { "GeoProject", "P" };
+            string[] Condition = { "P.ProjectID", "", "" };
+            string[] ConditionPair = { "GN.NameID", "=", "P.NameID" };
+            if (this.gridQueryProject.Visibility == System.Windows.Visibility.Visible && this.comboBoxProject.SelectedIndex != 0)
+            {
+                Condition[1] = (string)this.labelCondProject.Content;
+                Condition[2] = (string)(this.comboBoxProject.SelectedItem as System.Windows.Controls.ComboBoxItem).DataContext;
+                query.WhereAddOperation = Condition;
+                query.WhereAddOperation = ConditionPair;
+                query.FromAddTable = TablePair;
+            }
+        }
+
+        private void SetupQueryLanguage(DiversityDatabaseQuery.Query query)
+        {
+            string[] Condition = { "(GN.LanguageCode", "", "" };
+            if (this.gridQueryLanguage.Visibility == System.Windows.Visibility.Visible && this.comboBoxLanguage.SelectedIndex != 0)
+            {
+                Condition[1] = (string)this.labelCondLanguage.Content;
+                Condition[2] = string.Format("'{0}'", (this.comboBoxLanguage.SelectedItem as System.Windows.Controls.ComboBoxItem).DataContext);
+                if( this.m_DatabaseVersion > 10021)
+                {
+                    Condition[2] += " OR GN.NameID in (SELECT NameID FROM GeoNameLanguage where LanguageCode "
+                        + Condition[1] + string.Format(" '{0}'", (this.comboBoxLanguage.SelectedItem as System.Windows.Controls.ComboBoxItem).DataContext) + ")";
+                }
+                Condition[2] += ")";
+                query.WhereAddOperation = Condition;
+            }
+        }
+
+        private void SetupQueryPlaceID(DiversityDatabaseQuery.Query query)
+        {
+            string[] Condition = { "GP.PlaceID", "=", "" };
+            if (this.gridQueryPlaceID.Visibility == System.Windows.Visibility.Visible && CheckNumericInput(textBoxQueryPlaceID))
+            {
+                Condition[1] = (string)this.labelCondQueryPlaceID.Content;
+                Condition[2] = string.Format("{0}", this.textBoxQueryPlaceID.Text);
+                query.WhereAddOperation = Condition;
+            }
+        }
+
+        private void SetupQueryNameID(DiversityDatabaseQuery.Query query)
+        {
+            string[] Condition = { "GN.NameID", "=", "" };
+            if (this.gridQueryNameID.Visibility == System.Windows.Visibility.Visible && CheckNumericInput(textBoxQueryNameID))
+            {
+                Condition[1] = (string)this.labelCondQueryNameID.Content;
+                Condition[2] = string.Format("{0}", this.textBoxQueryNameID.Text);
+                query.WhereAddOperation = Condition;
+            }
+        }
+
+        #endregion
+    }
+}
