@@ -1,8 +1,8 @@
 using DiversityWorkbench;
 using DiversityWorkbench.Forms;
-using DiversityWorkbench.Settings;
 using System;
 using System.ComponentModel;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -70,7 +70,7 @@ namespace DiversityGazetteer
                             // When an insert fails, the user chooses between skipping to the next
                             // object and stopping. Stopping resets the save state before
                             // returning.
-                            if (!SetupInsertQuery(GO.Identifier, GO.DisplayText, GO.GeometryData))
+                            if (!SetupInsertQuery(GO.Identifier, textBoxNameValue.Text, GO.GeometryData))
                             {
                                 if (!SetRequest(Properties.Resources.StrContinueWithNext))
                                 {
@@ -79,8 +79,9 @@ namespace DiversityGazetteer
                                     return;
                                 }
                             }
-                            i++;
                         }
+                        // one index a map object, however many parts it was split into
+                        i++;
                     }
 
                 }
@@ -652,6 +653,127 @@ namespace DiversityGazetteer
             ResetButtonSavePlace();
         }
 
+        #endregion
+
+        #region Menu
+        private const string StrUrlDownloadApplications = "http://www.gazetteer-client.example/Portal/Downloads";
+        private const string StrUrlInformationModels = "http://www.gazetteer-client.example/Portal/InformationModels";
+
+        private void menuItemQueryOptions_Click(object sender, RoutedEventArgs e)
+        {
+            QueryOptions options = new QueryOptions();
+            options.Owner = this;
+            options.checkBoxSearch.IsChecked = gridQuerySearch.Visibility == Visibility.Visible;
+            options.checkBoxCoords.IsChecked = gridQueryCoords.Visibility == Visibility.Visible;
+            options.checkBoxPlace.IsChecked = gridQueryPlace.Visibility == Visibility.Visible;
+            options.checkBoxProject.IsChecked = gridQueryProject.Visibility == Visibility.Visible;
+            options.checkBoxLanguage.IsChecked = gridQueryLanguage.Visibility == Visibility.Visible;
+            options.checkBoxPlaceID.IsChecked = gridQueryPlaceID.Visibility == Visibility.Visible;
+            options.checkBoxNameID.IsChecked = gridQueryNameID.Visibility == Visibility.Visible;
+            options.textBoxMaxHits.Text = m_NumberOfResults.ToString();
+            options.ShowDialog();
+            gridQuerySearch.Visibility = options.checkBoxSearch.IsChecked == true ? Visibility.Visible : Visibility.Collapsed;
+            gridQueryCoords.Visibility = options.checkBoxCoords.IsChecked == true ? Visibility.Visible : Visibility.Collapsed;
+            gridQueryPlace.Visibility = options.checkBoxPlace.IsChecked == true ? Visibility.Visible : Visibility.Collapsed;
+            gridQueryProject.Visibility = options.checkBoxProject.IsChecked == true ? Visibility.Visible : Visibility.Collapsed;
+            gridQueryLanguage.Visibility = options.checkBoxLanguage.IsChecked == true ? Visibility.Visible : Visibility.Collapsed;
+            gridQueryPlaceID.Visibility = options.checkBoxPlaceID.IsChecked == true ? Visibility.Visible : Visibility.Collapsed;
+            gridQueryNameID.Visibility = options.checkBoxNameID.IsChecked == true ? Visibility.Visible : Visibility.Collapsed;
+            m_NumberOfResults = options.QueryNumberOfResults;
+            ResetQueryTop();
+        }
+
+        private void menuItemLanguage_Click(object sender, RoutedEventArgs e)
+        {
+            m_CultureInfo = m_CultureInfo == "de-DE" ? "en-US" : "de-DE";
+            SelectLanguage();
+            SetHelpKeywords();
+        }
+
+        private void subMenuItemQuit_Click(object sender, RoutedEventArgs e)
+        {
+            Close();
+        }
+
+        private void subSubMenuItemImportWizard_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                System.Collections.Generic.List<string> tables = Enum.GetNames(typeof(ImportWizardMainTables))
+                    .Concat(Enum.GetNames(typeof(ImportWizardGazetteersTables))).ToList();
+                new FormImportWizard(Properties.Resources.MenuGazetteerData, tables, Settings.ConnectionString, StrHelpfileDiversityGazetteer).ShowDialog();
+            }
+            catch (Exception ex)
+            { SetError(ex, Properties.Resources.ErrImportWizard + StrCR + ex.Message); }
+        }
+
+        private void subMenuItemAdministration_Click(object sender, RoutedEventArgs e)
+        {
+            new FormUserAdministration(Settings.ConnectionString, StrHelpfileDiversityGazetteer).ShowDialog();
+        }
+
+        private void subMenuItemRenameDatabase_Click(object sender, RoutedEventArgs e)
+        {
+            // The program goes on with the database under its new name.
+            if (new FormRenameDatabase(Settings.ConnectionString, Settings.DatabaseName, StrHelpfileDiversityGazetteer).ShowDialog() == System.Windows.Forms.DialogResult.OK)
+            { m_DatabaseQuery = new DiversityDatabaseQuery.DatabaseQuery(Settings.ConnectionString); }
+        }
+
+        private void subMenuItemSetBaseURL_Click(object sender, RoutedEventArgs e)
+        {
+            new FormSetBaseURL(Settings.ConnectionString, StrHelpfileDiversityGazetteer).ShowDialog();
+        }
+
+        private void subMenuItemDocumentation_Click(object sender, RoutedEventArgs e)
+        {
+            new FormDocumentation(Settings.ConnectionString, StrHelpfileDiversityGazetteer).ShowDialog();
+        }
+
+        private void subMenuItemModuleConnections_Click(object sender, RoutedEventArgs e)
+        {
+            new FormModuleConnections(StrHelpfileDiversityGazetteer).ShowDialog();
+        }
+
+        private void subMenuItemTransferPreviousSettings_Click(object sender, RoutedEventArgs e)
+        {
+            new FormTransferPreviousSettings(StrHelpfileDiversityGazetteer).ShowDialog();
+        }
+
+        private void subMenuItemFeedback_Click(object sender, RoutedEventArgs e)
+        {
+            new FormFeedback(Settings.DatabaseName, GetType().Assembly.GetName().Version.ToString(), StrHelpfileDiversityGazetteer).ShowDialog();
+        }
+
+        private void subMenuItemFeedbackHistory_Click(object sender, RoutedEventArgs e)
+        {
+            new FormFeedbackHistory(Settings.DatabaseName, StrHelpfileDiversityGazetteer).ShowDialog();
+        }
+
+        private void subMenuItemInfo_Click(object sender, RoutedEventArgs e)
+        {
+            new FormInfo(GetType().Assembly.GetName().Name, GetType().Assembly.GetName().Version.ToString(),
+                FormFunctions.SqlExecuteScalar("SELECT dbo.Version()", false)).ShowDialog();
+        }
+
+        private void subMenuItemManual_Click(object sender, RoutedEventArgs e)
+        {
+            System.Windows.Forms.Help.ShowHelp(null, StrHelpfileDiversityGazetteer);
+        }
+
+        private void subMenuItemUpdateVersion_Click(object sender, RoutedEventArgs e)
+        {
+            UpdateClient();
+        }
+
+        private void subSubMenuItemDownloadApplications_Click(object sender, RoutedEventArgs e)
+        {
+            new FormWebBrowser(StrUrlDownloadApplications).ShowDialog();
+        }
+
+        private void subSubMenuItemInformationModels_Click(object sender, RoutedEventArgs e)
+        {
+            new FormWebBrowser(StrUrlInformationModels).ShowDialog();
+        }
         #endregion
     }
 }

@@ -68,7 +68,7 @@ namespace DiversityGazetteer
                     DiversityGazetteer.Properties.Resources.DatabaseVersion,
                     DiversityWorkbench.Settings.ConnectionString,
                     DictionaryUpdates,
-                    System.Windows.Forms.Application.StartupPath + "\\DiversityDescriptions.chm");
+                    this.StrHelpfileDiversityGazetteer);
                 FormUpdate.ShowDialog();
                 return true;
             }
@@ -828,6 +828,279 @@ namespace DiversityGazetteer
             }
         }
 
+        #endregion
+
+        #region SQL templates
+        // Filled with string.Format by their callers; the tables and columns come with the update scripts
+        // (Properties/UpdateScripts). A place's name in lists is its preferred name, else its first name.
+
+        // {0} PlaceID | col0 PreferredNameID
+        private const string StrQueryGetPreferredNameId = "SELECT GP.PreferredNameID FROM GeoPlace GP WHERE GP.PlaceID = {0}";
+
+        // {0} PlaceID | col0 Name, col1 NameID: all names of the place
+        private const string StrQueryOtherNamesOfPlace = "SELECT GN.Name, GN.NameID FROM GeoName GN WHERE GN.PlaceID = {0} ORDER BY GN.Name, GN.NameID";
+
+        // {0} NameID, {1} PlaceID: only a name of that place becomes its preferred name
+        private const string StrQuerySetPreferredNameId = "UPDATE GP SET GP.PreferredNameID = {0} FROM GeoPlace GP WHERE GP.PlaceID = {1}"
+            + " AND EXISTS (SELECT * FROM GeoName GN WHERE GN.NameID = {0} AND GN.PlaceID = GP.PlaceID)";
+
+        // {0} PlaceID | col0 SuperiorPlaceID
+        private const string StrQueryGetSuperiorPlaceId = "SELECT GP.SuperiorPlaceID FROM GeoPlace GP WHERE GP.PlaceID = {0}";
+
+        // {0} superior PlaceID or NULL, {1} PlaceID: refused (no row changed) when the place is the superior or lies above it
+        private const string StrQuerySetSuperiorPlaceId = "WITH Superiors (PlaceID, SuperiorPlaceID, Path) AS ("
+            + "SELECT GP.PlaceID, GP.SuperiorPlaceID, CAST('/' + CAST(GP.PlaceID AS varchar(20)) + '/' AS varchar(max)) FROM GeoPlace GP WHERE GP.PlaceID = {0}"
+            + " UNION ALL SELECT GP.PlaceID, GP.SuperiorPlaceID, S.Path + CAST(GP.PlaceID AS varchar(20)) + '/'"
+            + " FROM Superiors S INNER JOIN GeoPlace GP ON GP.PlaceID = S.SuperiorPlaceID"
+            + " WHERE S.Path NOT LIKE '%/' + CAST(GP.PlaceID AS varchar(20)) + '/%')"
+            + " UPDATE GP SET GP.SuperiorPlaceID = {0} FROM GeoPlace GP WHERE GP.PlaceID = {1}"
+            + " AND NOT EXISTS (SELECT * FROM Superiors S WHERE S.PlaceID = {1})";
+
+        // {0} NameID | col0 LanguageCode
+        private const string StrQueryGetLanguageCode = "SELECT GN.LanguageCode FROM GeoName GN WHERE GN.NameID = {0}";
+
+        // {0} NameID | col0 LanguageCode of each further language of the name
+        private const string StrQueryGetGeoNameLanguages = "SELECT GNL.LanguageCode FROM GeoNameLanguage GNL WHERE GNL.NameID = {0} ORDER BY GNL.LanguageCode";
+
+        // {0} PlaceID | col0 PlaceType of each further place type of the place
+        private const string StrQueryGetGeoPlaceTypes = "SELECT GPT.PlaceType FROM GeoPlaceType GPT WHERE GPT.PlaceID = {0} ORDER BY GPT.PlaceType";
+
+        // {0} NameID, {1} "" (from the name's place upward) or " DESC" (from the top down)
+        // | col0 Level (0 = the name's place), col1 Name, col2 PlaceType, col3 NameID, col4 PlaceID, col5 LanguageCode;
+        // the name's place is shown under the given name, the places above under their preferred names
+        private const string StrQueryNameSuperiorList = "WITH Superiors (Level, PlaceID, SuperiorPlaceID, Path) AS ("
+            + "SELECT 0, GP.PlaceID, GP.SuperiorPlaceID, CAST('/' + CAST(GP.PlaceID AS varchar(20)) + '/' AS varchar(max))"
+            + " FROM GeoName GN INNER JOIN GeoPlace GP ON GP.PlaceID = GN.PlaceID WHERE GN.NameID = {0}"
+            + " UNION ALL SELECT S.Level + 1, GP.PlaceID, GP.SuperiorPlaceID, S.Path + CAST(GP.PlaceID AS varchar(20)) + '/'"
+            + " FROM Superiors S INNER JOIN GeoPlace GP ON GP.PlaceID = S.SuperiorPlaceID"
+            + " WHERE S.Path NOT LIKE '%/' + CAST(GP.PlaceID AS varchar(20)) + '/%')"
+            + " SELECT S.Level, N.Name, GP.PlaceType, N.NameID, GP.PlaceID, N.LanguageCode"
+            + " FROM Superiors S INNER JOIN GeoPlace GP ON GP.PlaceID = S.PlaceID"
+            + " CROSS APPLY (SELECT TOP 1 GN.Name, GN.NameID, GN.LanguageCode FROM GeoName GN WHERE GN.PlaceID = GP.PlaceID"
+            + " ORDER BY CASE WHEN S.Level = 0 AND GN.NameID = {0} THEN 0 WHEN GN.NameID = GP.PreferredNameID THEN 1 ELSE 2 END, GN.NameID) N"
+            + " ORDER BY S.Level{1}";
+
+        // {0} NameID | col0 HierarchyList (no row when it is empty)
+        private const string StrQueryNameHierarchyList = "SELECT GN.HierarchyList FROM GeoName GN WHERE GN.NameID = {0} AND GN.HierarchyList IS NOT NULL AND GN.HierarchyList <> N''";
+
+        // {0} NameID | col0 PlaceID
+        private const string StrQueryNamePlaceID = "SELECT GN.PlaceID FROM GeoName GN WHERE GN.NameID = {0}";
+
+        // {0} PlaceID | the places whose superior it is: col0 Name, col1 PlaceType, col2 NameID, col3 PlaceID, col4 LanguageCode,
+        // col5 Latitude, col6 Longitude (float, centre of the envelope), col7 Geography
+        private const string StrQueryNameInferiorList = "SELECT N.Name, GP.PlaceType, N.NameID, GP.PlaceID, N.LanguageCode"
+            + ", GP.Geography.EnvelopeCenter().Lat AS Latitude, GP.Geography.EnvelopeCenter().Long AS Longitude, GP.Geography"
+            + " FROM GeoPlace GP"
+            + " CROSS APPLY (SELECT TOP 1 GN.Name, GN.NameID, GN.LanguageCode FROM GeoName GN WHERE GN.PlaceID = GP.PlaceID"
+            + " ORDER BY CASE WHEN GN.NameID = GP.PreferredNameID THEN 0 ELSE 1 END, GN.NameID) N"
+            + " WHERE GP.SuperiorPlaceID = {0} ORDER BY N.Name";
+
+        // {0} NameID / PlaceID | col0 Notes (no row when there are none)
+        private const string StrQueryGetNameNotes = "SELECT GN.Notes FROM GeoName GN WHERE GN.NameID = {0} AND GN.Notes IS NOT NULL";
+        private const string StrQueryGetPlaceNotes = "SELECT GP.Notes FROM GeoPlace GP WHERE GP.PlaceID = {0} AND GP.Notes IS NOT NULL";
+
+        // {0} text (quotes already escaped by the caller), {1} NameID / PlaceID
+        private const string StrQuerySetNameNotes = "UPDATE GN SET GN.Notes = N'{0}' FROM GeoName GN WHERE GN.NameID = {1}";
+        private const string StrQuerySetPlaceNotes = "UPDATE GP SET GP.Notes = N'{0}' FROM GeoPlace GP WHERE GP.PlaceID = {1}";
+
+        // {0} NameID / PlaceID
+        private const string StrQueryDeleteNameNotes = "UPDATE GN SET GN.Notes = NULL FROM GeoName GN WHERE GN.NameID = {0}";
+        private const string StrQueryDeletePlaceNotes = "UPDATE GP SET GP.Notes = NULL FROM GeoPlace GP WHERE GP.PlaceID = {0}";
+
+        // {0} text (quotes already escaped by the caller), {1} NameID / {0} NameID
+        private const string StrQuerySetHierarchyList = "UPDATE GN SET GN.HierarchyList = N'{0}' FROM GeoName GN WHERE GN.NameID = {1}";
+        private const string StrQueryDeleteHierarchyList = "UPDATE GN SET GN.HierarchyList = NULL FROM GeoName GN WHERE GN.NameID = {0}";
+
+        // No placeholders. Walks SuperiorPlaceID upward from every place and fills GeoCache (Country: name of the nearest
+        // country at or above the place; HierarchyPlaceToCountry "Place, Region, Country"; HierarchyCountryToPlace reversed)
+        // and GeoPlace.CountryPlaceID_Cache / RegionPlaceID_Cache. The hierarchy ends at the country (all places above it
+        // when there is none); continents above are added when the setting HierarchyIncludesContinent is 1.
+        private const string StrQueryUpdateHierarchyCache = "SET NOCOUNT ON;"
+            + " DECLARE @IncludeContinent int;"
+            + " SELECT @IncludeContinent = CASE WHEN GS.Value = N'1' THEN 1 ELSE 0 END FROM GeoSetting GS WHERE GS.Setting = N'HierarchyIncludesContinent';"
+            + " SET @IncludeContinent = ISNULL(@IncludeContinent, 0);"
+            + " INSERT INTO GeoCache (PlaceID) SELECT GP.PlaceID FROM GeoPlace GP WHERE NOT EXISTS (SELECT * FROM GeoCache GC WHERE GC.PlaceID = GP.PlaceID);"
+            + " WITH Chain (StartPlaceID, PlaceID, SuperiorPlaceID, Level, Path) AS ("
+            + "SELECT GP.PlaceID, GP.PlaceID, GP.SuperiorPlaceID, 0, CAST('/' + CAST(GP.PlaceID AS varchar(20)) + '/' AS varchar(max)) FROM GeoPlace GP"
+            + " UNION ALL SELECT C.StartPlaceID, GP.PlaceID, GP.SuperiorPlaceID, C.Level + 1, C.Path + CAST(GP.PlaceID AS varchar(20)) + '/'"
+            + " FROM Chain C INNER JOIN GeoPlace GP ON GP.PlaceID = C.SuperiorPlaceID"
+            + " WHERE C.Path NOT LIKE '%/' + CAST(GP.PlaceID AS varchar(20)) + '/%')"
+            + " SELECT C.StartPlaceID, C.PlaceID, C.Level, GP.PlaceType, N.Name, CAST(0 AS bit) AS InHierarchy INTO #Chain"
+            + " FROM Chain C INNER JOIN GeoPlace GP ON GP.PlaceID = C.PlaceID"
+            + " OUTER APPLY (SELECT TOP 1 GN.Name FROM GeoName GN WHERE GN.PlaceID = GP.PlaceID"
+            + " ORDER BY CASE WHEN GN.NameID = GP.PreferredNameID THEN 0 ELSE 1 END, GN.NameID) N"
+            + " OPTION (MAXRECURSION 0);"
+            + " SELECT C.StartPlaceID AS PlaceID, MIN(CASE WHEN C.PlaceType = N'country' THEN C.Level END) AS CountryLevel, CAST(NULL AS int) AS RegionLevel"
+            + " INTO #Levels FROM #Chain C GROUP BY C.StartPlaceID;"
+            + " UPDATE L SET L.RegionLevel = (SELECT MIN(C.Level) FROM #Chain C WHERE C.StartPlaceID = L.PlaceID AND C.PlaceType = N'region'"
+            + " AND C.Level < ISNULL(L.CountryLevel, 2147483647)) FROM #Levels L;"
+            + " UPDATE C SET C.InHierarchy = 1 FROM #Chain C INNER JOIN #Levels L ON L.PlaceID = C.StartPlaceID"
+            + " WHERE C.Name IS NOT NULL AND (C.Level = 0 OR (C.PlaceType = N'continent' AND @IncludeContinent = 1)"
+            + " OR (ISNULL(C.PlaceType, N'') <> N'continent' AND C.Level <= ISNULL(L.CountryLevel, 2147483647)));"
+            + " UPDATE GC SET GC.Country = CP.Name, GC.HierarchyPlaceToCountry = UP.Hierarchy, GC.HierarchyCountryToPlace = DOWN.Hierarchy"
+            + " FROM GeoCache GC INNER JOIN #Levels L ON L.PlaceID = GC.PlaceID"
+            + " LEFT OUTER JOIN #Chain CP ON CP.StartPlaceID = L.PlaceID AND CP.Level = L.CountryLevel"
+            + " OUTER APPLY (SELECT STRING_AGG(CAST(C.Name AS nvarchar(max)), N', ') WITHIN GROUP (ORDER BY C.Level) AS Hierarchy"
+            + " FROM #Chain C WHERE C.StartPlaceID = L.PlaceID AND C.InHierarchy = 1) UP"
+            + " OUTER APPLY (SELECT STRING_AGG(CAST(C.Name AS nvarchar(max)), N', ') WITHIN GROUP (ORDER BY C.Level DESC) AS Hierarchy"
+            + " FROM #Chain C WHERE C.StartPlaceID = L.PlaceID AND C.InHierarchy = 1) DOWN;"
+            + " UPDATE GP SET GP.CountryPlaceID_Cache = CP.PlaceID, GP.RegionPlaceID_Cache = RP.PlaceID"
+            + " FROM GeoPlace GP INNER JOIN #Levels L ON L.PlaceID = GP.PlaceID"
+            + " LEFT OUTER JOIN #Chain CP ON CP.StartPlaceID = L.PlaceID AND CP.Level = L.CountryLevel"
+            + " LEFT OUTER JOIN #Chain RP ON RP.StartPlaceID = L.PlaceID AND RP.Level = L.RegionLevel;"
+            + " DROP TABLE #Levels;"
+            + " DROP TABLE #Chain;";
+
+        // No placeholders. Names without a hierarchy list get the cached hierarchy of their place.
+        private const string StrQueryUpdateHierarchyCacheAddHierarchyList = "UPDATE GN SET GN.HierarchyList = GC.HierarchyPlaceToCountry"
+            + " FROM GeoName GN INNER JOIN GeoCache GC ON GC.PlaceID = GN.PlaceID"
+            + " WHERE ISNULL(GN.HierarchyList, N'') = N'' AND ISNULL(GC.HierarchyPlaceToCountry, N'') <> N''";
+
+        // No placeholders | scalar 1 when continents are included in the hierarchy, else 0 (no row: not included)
+        private const string StrQueryHierarchyContinentsIncluded = "SELECT CASE WHEN GS.Value = N'1' THEN 1 ELSE 0 END FROM GeoSetting GS WHERE GS.Setting = N'HierarchyIncludesContinent'";
+
+        // No placeholders: set the continent setting (takes effect with the next hierarchy cache update)
+        private const string StrQuerySetHierarchyIncludeContinent = "UPDATE GS SET GS.Value = N'1' FROM GeoSetting GS WHERE GS.Setting = N'HierarchyIncludesContinent'";
+        private const string StrQuerySetHierarchyExcludeContinent = "UPDATE GS SET GS.Value = N'0' FROM GeoSetting GS WHERE GS.Setting = N'HierarchyIncludesContinent'";
+        #endregion
+
+        #region Connection, update, hierarchy and backup handlers
+        private void menuItemConnect_Click(object sender, System.Windows.RoutedEventArgs e)
+        {
+            try
+            {
+                DiversityWorkbench.Forms.FormConnectToDatabase FormConnect = new DiversityWorkbench.Forms.FormConnectToDatabase();
+                if (FormConnect.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+                    return;
+                m_DatabaseQuery = new DiversityDatabaseQuery.DatabaseQuery(DiversityWorkbench.Settings.ConnectionString);
+                if (!m_DatabaseQuery.CheckConnection(DiversityWorkbench.Settings.ConnectionString))
+                {
+                    SetError(null, DiversityGazetteer.Properties.Resources.ErrConnect);
+                    return;
+                }
+                m_DatabaseVersion = CheckDatabaseVersion();
+                m_IsEditor = DiversityWorkbench.FormFunctions.SqlExecuteScalar("SELECT CASE WHEN IS_ROLEMEMBER(N'DiversityGazetteerEditor') = 1"
+                    + " OR IS_ROLEMEMBER(N'db_owner') = 1 THEN 1 ELSE 0 END", false) == "1";
+                // A database without dbo.Version() has no gazetteer tables yet: it gets them by Administration - Update database.
+                if (m_DatabaseVersion > 0)
+                {
+                    string QueryPlaceTypes = "SELECT DisplayText, Code FROM GeoPlaceType_Enum ORDER BY DisplayOrder, DisplayText";
+                    string QueryLanguages = "SELECT DisplayText, Code FROM GeoLanguageCode_Enum ORDER BY DisplayText";
+                    FillChoiceBox(comboBoxPlace, QueryPlaceTypes);
+                    FillChoiceBox(comboBoxInfoPlaceType, QueryPlaceTypes);
+                    FillChoiceBox(comboBoxLanguage, QueryLanguages);
+                    FillChoiceBox(comboBoxInfoLanguage, QueryLanguages);
+                    FillChoiceBox(comboBoxProject, "SELECT P.Project, P.ProjectID FROM ProjectProxy P INNER JOIN ProjectUser PU ON PU.ProjectID = P.ProjectID"
+                        + " WHERE PU.LoginName = USER_NAME() ORDER BY P.Project");
+                    // selecting the placeholders is no edit
+                    ResetButtonSavePlace();
+                }
+                menuItemConnect.ToolTip = SetToolTip(DiversityGazetteer.Properties.Resources.ttMenuItemConnected);
+            }
+            catch (Exception ex)
+            {
+                SetError(ex, DiversityGazetteer.Properties.Resources.ErrConnect + StrCR + ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// Fills a choice box: first the empty placeholder (DataContext ""), then one item per row of the query,
+        /// with column 0 as the shown text and column 1, as a string, as the stored code in DataContext.
+        /// </summary>
+        private void FillChoiceBox(System.Windows.Controls.ComboBox comboBox, string query)
+        {
+            comboBox.Items.Clear();
+            comboBox.Items.Add(new System.Windows.Controls.ComboBoxItem { Content = string.Empty, DataContext = string.Empty });
+            m_DataSet = m_DatabaseQuery.Query(query);
+            if (m_DataSet.Tables.Count > 0)
+            {
+                foreach (DataRow r in m_DataSet.Tables[0].Rows)
+                {
+                    comboBox.Items.Add(new System.Windows.Controls.ComboBoxItem { Content = r[0].ToString(), DataContext = r[1].ToString() });
+                }
+            }
+            comboBox.SelectedIndex = 0;
+        }
+
+        private void menuItemUpdate_Click(object sender, System.Windows.RoutedEventArgs e)
+        {
+            try
+            {
+                UpdateDatabase();
+                m_DatabaseVersion = CheckDatabaseVersion();
+            }
+            catch (Exception ex)
+            {
+                SetError(ex, ex.ToString() + " - " + ex.Message);
+            }
+        }
+
+        private void subMenuItemUpdateHierarchyCache_Click(object sender, System.Windows.RoutedEventArgs e)
+        {
+            if (!SetRequest(DiversityGazetteer.Properties.Resources.StrHierarchyUpdateWarning))
+                return;
+            try
+            {
+                windowGazetteer.Cursor = System.Windows.Input.Cursors.Wait;
+                labelSaveInfo.Content = DiversityGazetteer.Properties.Resources.StrHierarchyCacheUpdating;
+                m_WpfControl.DoEvents();
+                UpdateHierarchyCacheQuery();
+            }
+            catch (Exception ex)
+            {
+                SetError(ex, ex.ToString() + " - " + ex.Message);
+            }
+            finally
+            {
+                labelSaveInfo.Content = string.Empty;
+                windowGazetteer.Cursor = System.Windows.Input.Cursors.Arrow;
+            }
+        }
+
+        private void subMenuItemHierarchyIncludeContinent_Click(object sender, System.Windows.RoutedEventArgs e)
+        {
+            if (HierarchyContinentIncluded())
+            {
+                if (SetRequest(DiversityGazetteer.Properties.Resources.StrHierarchyExcludeContinentWarning))
+                    Hierarchy_ExcludeContinent();
+            }
+            else if (SetRequest(DiversityGazetteer.Properties.Resources.StrHierarchyIncludeContinentWarning))
+                Hierarchy_IncludeContinent();
+        }
+
+        private void subMenuItemBackupDatabase_Click(object sender, System.Windows.RoutedEventArgs e)
+        {
+            if (!SetRequest(DiversityGazetteer.Properties.Resources.StrDatabaseBackup))
+                return;
+            // no folder: the server writes the file to its default backup folder
+            string BackupFile = DiversityWorkbench.Settings.DatabaseName + "_" + DateTime.Now.ToString("yyyyMMdd_HHmmss", System.Globalization.CultureInfo.InvariantCulture) + ".bak";
+            try
+            {
+                windowGazetteer.Cursor = System.Windows.Input.Cursors.Wait;
+                labelSaveInfo.Content = DiversityGazetteer.Properties.Resources.StrDatabaseBackupInProgress;
+                m_WpfControl.DoEvents();
+                using (System.Data.SqlClient.SqlConnection conn = new System.Data.SqlClient.SqlConnection(DiversityWorkbench.Settings.ConnectionString))
+                using (System.Data.SqlClient.SqlCommand BackupCommand = new System.Data.SqlClient.SqlCommand("BACKUP DATABASE @database TO DISK = @file", conn))
+                {
+                    BackupCommand.CommandTimeout = 3600;
+                    BackupCommand.Parameters.Add("@database", SqlDbType.NVarChar, 128).Value = DiversityWorkbench.Settings.DatabaseName;
+                    BackupCommand.Parameters.Add("@file", SqlDbType.NVarChar, 260).Value = BackupFile;
+                    conn.Open();
+                    BackupCommand.ExecuteNonQuery();
+                }
+            }
+            catch (Exception ex)
+            {
+                SetError(ex, string.Format(DiversityGazetteer.Properties.Resources.StrDatabaseBackupFailed, ex.Message));
+                return;
+            }
+            finally
+            {
+                labelSaveInfo.Content = string.Empty;
+                windowGazetteer.Cursor = System.Windows.Input.Cursors.Arrow;
+            }
+            System.Windows.MessageBox.Show(string.Format(DiversityGazetteer.Properties.Resources.StrDatabaseBackupSuccessful, BackupFile));
+        }
         #endregion
     }
 }

@@ -1,4 +1,10 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Globalization;
 using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media.Imaging;
 
 namespace DiversityGazetteer
 {
@@ -13,6 +19,98 @@ namespace DiversityGazetteer
 
     public partial class Gazetteer : Window
     {
+        #region constants
+        private const string StrCR = "\r\n";
+        private const string StrCommaBlank = ", ";
+        /// <summary>
+        /// Marker characters in front of a name in the lists (the inferior places show as "- Name").
+        /// </summary>
+        private static readonly char[] TrimChars = { '-', ' ' };
+        /// <summary>
+        /// One label a line for the columns 0 to 27 of the query in SetNameParameters; column 28 is shown apart.
+        /// </summary>
+        private const string StrParameterLabels = "NameID" + StrCR + "Name" + StrCR + "Language" + StrCR
+            + "External database ID" + StrCR + "External name ID" + StrCR + "Name inserted by" + StrCR + "Name inserted when" + StrCR
+            + "Name updated by" + StrCR + "Name updated when" + StrCR + "Country" + StrCR + "Hierarchy place to country" + StrCR
+            + "Hierarchy country to place" + StrCR + "Hierarchy list" + StrCR + "Notes on the name" + StrCR + " " + StrCR
+            + "PlaceID" + StrCR + "Preferred NameID" + StrCR + "Geography" + StrCR + "Place type" + StrCR
+            + "Superior PlaceID" + StrCR + "Country PlaceID (cache)" + StrCR + "Region PlaceID (cache)" + StrCR
+            + "External database ID" + StrCR + "External name ID" + StrCR + "Place inserted by" + StrCR + "Place inserted when" + StrCR
+            + "Place updated by" + StrCR + "Place updated when";
+        private readonly string StrHelpfileDiversityGazetteer = System.IO.Path.Combine(System.Windows.Forms.Application.StartupPath, "DiversityGazetteer.html");
+        #endregion
+
+        #region member data
+        private DataSet m_DataSet = new DataSet();
+        private DiversityDatabaseQuery.DatabaseQuery m_DatabaseQuery = new DiversityDatabaseQuery.DatabaseQuery(string.Empty);
+        private WpfSamplingPlotPage.WpfControl m_WpfControl;
+        private List<WpfSamplingPlotPage.GeoObject> m_GeoObjects = new List<WpfSamplingPlotPage.GeoObject>();
+        private int m_NumberOfEntries;
+        private int m_FirstNameIdShown;
+        private int m_LastNameIdShown;
+        private int m_StartIndex;
+        private int m_EndIndex;
+        private bool m_IsEditor;
+        private List<string> m_ProjectsList = new List<string>();
+        private bool m_SingleGeoObjects;
+        private bool m_GeometryCollection;
+        private bool m_IncrementalGeoObjects;
+        /// <summary>
+        /// true while the editor mode of the map area is on
+        /// </summary>
+        private bool m_MenuMode;
+        private int m_PreferredNameID = -1;
+        private string m_CultureInfo = CultureInfo.CurrentUICulture.TwoLetterISOLanguageName == "de" ? "de-DE" : "en-US";
+        private int m_NumberOfResults = QueryOptions.NumberOfResults;
+        private string m_NameID = string.Empty;
+        /// <summary>
+        /// Database version as a number, e.g. 10034 for 01.00.34
+        /// </summary>
+        private int m_DatabaseVersion;
+        private GridLength m_RowInformationHeight;
+        #endregion
+
+        #region construction
+        public Gazetteer()
+        {
+            InitializeComponent();
+            m_WpfControl = new WpfSamplingPlotPage.WpfControl(m_CultureInfo);
+            canvasGisEditor.Children.Add(m_WpfControl);
+            Localize();
+            AssignToolTips();
+            ConnectLayoutEvents();
+            SetHelpKeywords();
+            ResetQueryTop();
+            m_RowInformationHeight = rowInformation.Height;
+            EnableToolbarItems(false);
+        }
+        #endregion
+
+        #region messages and icons
+        private void SetError(Exception ex, string text)
+        {
+            MessageBox.Show(this, text, Properties.Resources.ErrCaption, MessageBoxButton.OK, MessageBoxImage.Error);
+        }
+
+        private bool SetRequest(string text)
+        {
+            return MessageBox.Show(this, text, Properties.Resources.ErrCaption, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes;
+        }
+
+        /// <summary>
+        /// Button content from the art built into the program
+        /// </summary>
+        private object GetIconFromFile(string fileName)
+        {
+            return new Image { Source = new BitmapImage(new Uri("pack://application:,,,/" + fileName)), Width = 16, Height = 16 };
+        }
+
+        private void gridGazetteer_SizeChanged(object sender, SizeChangedEventArgs e)
+        {
+            AdaptGisControlArea();
+        }
+        #endregion
+
         #region enum
         /// <summary>
         /// Names of the tables handled by the import wizard for the main gazetteer table; the enum

@@ -1,0 +1,8 @@
+-- 01.00.28: version only
+ALTER FUNCTION [dbo].[Version] ()
+RETURNS nvarchar(8)
+AS
+BEGIN
+    RETURN '01.00.28'
+END
+GO

@@ -1,0 +1,8 @@
+-- 01.00.33: version only
+ALTER FUNCTION [dbo].[Version] ()
+RETURNS nvarchar(8)
+AS
+BEGIN
+    RETURN '01.00.33'
+END
+GO
