@@ -148,7 +148,7 @@ namespace WpfSamplingPlotPage
             obj.PointType = details[7];
             obj.PointSymbolSize = double.Parse(details[8], CultureInfo.InvariantCulture);
             obj.GeometryData = details[9];
-            Color stroke = (Color)ColorConverter.ConvertFromString(details[2]);
+            Color stroke = ((SolidColorBrush)obj.StrokeBrush).Color;
             rgbValues = (stroke.R << 16) | (stroke.G << 8) | stroke.B;
         }
         #endregion
