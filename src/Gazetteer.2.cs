@@ -238,6 +238,7 @@ namespace DiversityGazetteer
             // lists are loaded for.
             labelNameIDValue.Content = nameID;
             SearchSuperiorNamesList(nameID);
+            SearchNotes(nameID, labelPlaceIDValue.Content.ToString());
             SearchAllProjectsOfName(nameID);
             // The list of other projects is loaded only for editors, since only they can add a
             // name to a project.
@@ -288,8 +289,8 @@ namespace DiversityGazetteer
                     {
                         // Dropping the first five characters, "MULTI", leaves the single-part
                         // type. "MULTIPOLYGON" becomes "POLYGON", and "MULTILINESTRING" becomes
-                        // "LINESTRING".
-                        string strGeoType = strGeocoords[0].Substring(5);
+                        // "LINESTRING"; the trim drops the blank SQL Server writes after the type.
+                        string strGeoType = strGeocoords[0].Substring(5).Trim();
                         // The type word is cleared so the loop does not treat it as a coordinate
                         // list.
                         strGeocoords[0] = String.Empty;
@@ -335,7 +336,7 @@ namespace DiversityGazetteer
                     string[] strGeocoords = geoObject.GeometryData.Split(charSeparatorsLvl1, StringSplitOptions.RemoveEmptyEntries);
                     if (strGeocoords.Count() > 0)
                     {
-                        string strGeoType = strGeocoords[0].Substring(5);
+                        string strGeoType = strGeocoords[0].Substring(5).Trim();
                         strGeocoords[0] = String.Empty;
                         string geocoords = string.Empty;
                         foreach (string strGeoCoord in strGeocoords)

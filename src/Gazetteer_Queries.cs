@@ -981,25 +981,33 @@ namespace DiversityGazetteer
                 m_DatabaseVersion = CheckDatabaseVersion();
                 m_IsEditor = DiversityWorkbench.FormFunctions.SqlExecuteScalar("SELECT CASE WHEN IS_ROLEMEMBER(N'DiversityGazetteerEditor') = 1"
                     + " OR IS_ROLEMEMBER(N'db_owner') = 1 THEN 1 ELSE 0 END", false) == "1";
-                // A database without dbo.Version() has no gazetteer tables yet: it gets them by Administration - Update database.
-                if (m_DatabaseVersion > 0)
-                {
-                    string QueryPlaceTypes = "SELECT DisplayText, Code FROM GeoPlaceType_Enum ORDER BY DisplayOrder, DisplayText";
-                    string QueryLanguages = "SELECT DisplayText, Code FROM GeoLanguageCode_Enum ORDER BY DisplayText";
-                    FillChoiceBox(comboBoxPlace, QueryPlaceTypes);
-                    FillChoiceBox(comboBoxInfoPlaceType, QueryPlaceTypes);
-                    FillChoiceBox(comboBoxLanguage, QueryLanguages);
-                    FillChoiceBox(comboBoxInfoLanguage, QueryLanguages);
-                    FillChoiceBox(comboBoxProject, "SELECT P.Project, P.ProjectID FROM ProjectProxy P INNER JOIN ProjectUser PU ON PU.ProjectID = P.ProjectID"
-                        + " WHERE PU.LoginName = USER_NAME() ORDER BY P.Project");
-                    // selecting the placeholders is no edit
-                    ResetButtonSavePlace();
-                }
+                FillChoiceBoxes();
                 menuItemConnect.ToolTip = SetToolTip(DiversityGazetteer.Properties.Resources.ttMenuItemConnected);
             }
             catch (Exception ex)
             {
                 SetError(ex, DiversityGazetteer.Properties.Resources.ErrConnect + StrCR + ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// Fills the choice boxes of place types, languages and projects. A database without dbo.Version() has no
+        /// gazetteer tables yet: it gets them by Administration - Update database, which fills the boxes then.
+        /// </summary>
+        private void FillChoiceBoxes()
+        {
+            if (m_DatabaseVersion > 0)
+            {
+                string QueryPlaceTypes = "SELECT DisplayText, Code FROM GeoPlaceType_Enum ORDER BY DisplayOrder, DisplayText";
+                string QueryLanguages = "SELECT DisplayText, Code FROM GeoLanguageCode_Enum ORDER BY DisplayText";
+                FillChoiceBox(comboBoxPlace, QueryPlaceTypes);
+                FillChoiceBox(comboBoxInfoPlaceType, QueryPlaceTypes);
+                FillChoiceBox(comboBoxLanguage, QueryLanguages);
+                FillChoiceBox(comboBoxInfoLanguage, QueryLanguages);
+                FillChoiceBox(comboBoxProject, "SELECT P.Project, P.ProjectID FROM ProjectProxy P INNER JOIN ProjectUser PU ON PU.ProjectID = P.ProjectID"
+                    + " WHERE PU.LoginName = USER_NAME() ORDER BY P.Project");
+                // selecting the placeholders is no edit
+                ResetButtonSavePlace();
             }
         }
 
@@ -1028,6 +1036,7 @@ namespace DiversityGazetteer
             {
                 UpdateDatabase();
                 m_DatabaseVersion = CheckDatabaseVersion();
+                FillChoiceBoxes();
             }
             catch (Exception ex)
             {

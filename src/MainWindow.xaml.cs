@@ -82,7 +82,6 @@ namespace DiversityGazetteer
             SetHelpKeywords();
             ResetQueryTop();
             m_RowInformationHeight = rowInformation.Height;
-            EnableToolbarItems(false);
         }
         #endregion
 
