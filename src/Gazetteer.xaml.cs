@@ -542,7 +542,7 @@ namespace DiversityGazetteer
                     ListBoxItem oListBoxItem = (ListBoxItem)oList.SelectedItem;
                     // A list with a single entry is ignored here, so the current name is not set
                     // as preferred again.
-                    if (oListBoxItem == null || listBoxResults.Items.Count <= 1) return;
+                    if (oListBoxItem == null || oList.Items.Count <= 1) return;
                     // Each alias item keeps its name ID in DataContext and its text in Content.
                     int i = (int)oListBoxItem.DataContext;
                     string s = (string)oListBoxItem.Content;
@@ -560,7 +560,7 @@ namespace DiversityGazetteer
                 ListBox oList = sender as ListBox;
                 if (oList.SelectedItem == null) return;
                 ListBoxItem oListBoxItem = (ListBoxItem)oList.SelectedItem;
-                if (oListBoxItem == null || listBoxResults.Items.Count <= 0) return;
+                if (oListBoxItem == null || oList.Items.Count <= 0) return;
                 int i = (int)oListBoxItem.DataContext;
                 // Leading marker characters are trimmed from the displayed alias before it goes
                 // into the edit box.

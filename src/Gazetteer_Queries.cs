@@ -26,6 +26,11 @@ namespace DiversityGazetteer
             catch
             {
             }
+            finally
+            {
+                tableCommand.Dispose();
+                conn.Dispose();
+            }
             return iVersion;
         }
 
@@ -43,6 +48,11 @@ namespace DiversityGazetteer
             }
             catch
             {
+            }
+            finally
+            {
+                tableCommand.Dispose();
+                conn.Dispose();
             }
             strDBVersion = strDBVersion.Replace(".", "").Replace("/", "");
             string strResourceVersion = DiversityGazetteer.Properties.Resources.DatabaseVersion;
@@ -333,6 +343,12 @@ namespace DiversityGazetteer
                     SetError(null, DiversityGazetteer.Properties.Resources.ErrMissingPlaceType);
                     return false;
                 }
+                string LanguageCode = (string)(comboBoxInfoLanguage.SelectedItem as System.Windows.Controls.ComboBoxItem).DataContext;
+                if (LanguageCode == string.Empty)
+                {
+                    SetError(null, DiversityGazetteer.Properties.Resources.ErrMissingLanguage);
+                    return false;
+                }
                 PlaceTypePair[1] = string.Format("'{0}'", PlaceType);
                 Query.InsertIntoAddAssignment = PlaceTypePair;
                 DiversityDatabaseQuery.Query qsi = new DiversityDatabaseQuery.Query();
@@ -355,12 +371,6 @@ namespace DiversityGazetteer
                 Query.InsertIntoAddAssignment = NamePair;
                 ExternalNameIDPair[1] = string.Format("N'{0}'", identifier.Replace("'", "' + char(39) + '"));
                 Query.InsertIntoAddAssignment = ExternalNameIDPair;
-                string LanguageCode = (string)(comboBoxInfoLanguage.SelectedItem as System.Windows.Controls.ComboBoxItem).DataContext;
-                if (LanguageCode == string.Empty)
-                {
-                    SetError(null, DiversityGazetteer.Properties.Resources.ErrMissingLanguage);
-                    return false;
-                }
                 LanguageCodePair[1] = string.Format("'{0}'", LanguageCode);
                 Query.InsertIntoAddAssignment = LanguageCodePair;
 

@@ -374,6 +374,7 @@ namespace DiversityDatabaseQuery
                 {
                     try
                     {
+                        DataSetQuery = new DataSet();
                         using (SqlConnection SqlConnectionQuery = new SqlConnection(m_ConnectionString))
                         {
                             SqlDataAdapter SqlDataAdapterQuery = new SqlDataAdapter();
