@@ -24,11 +24,11 @@ namespace DiversityGazetteer
                 return -1;
             }
 
-            string[] strInsertIntoAddTableAssignments = { "PlaceID", String.Empty };
-            string[] strInsertIntoAddTableAssignments2 = { "Name", String.Empty };
-            string[] strInsertIntoAddTableAssignments3 = { "NameID", String.Empty };
-            string[] strInsertIntoAddTableAssignments4 = { "LanguageCode", String.Empty };
-            string[] strInsertIntoAddTableAssignments5 = { "ProjectID", String.Empty };
+            string[] strPlaceIdAssignment = { "PlaceID", String.Empty };
+            string[] strNameAssignment = { "Name", String.Empty };
+            string[] strNameIdAssignment = { "NameID", String.Empty };
+            string[] strLanguageCodeAssignment = { "LanguageCode", String.Empty };
+            string[] strProjectIdAssignment = { "ProjectID", String.Empty };
 
             try
             {
@@ -36,23 +36,23 @@ namespace DiversityGazetteer
                 DiversityDatabaseQuery.Query q = new DiversityDatabaseQuery.Query();
                 q = new DiversityDatabaseQuery.Query();
                 q.InsertIntoAddTable = "GeoName";
-                strInsertIntoAddTableAssignments[1] = placeId;      //Insert value for placeId as given in the parameter
-                q.InsertIntoAddAssignment = strInsertIntoAddTableAssignments;
-                strInsertIntoAddTableAssignments2[1] = string.Format("N'{0}'", placeName.Replace("'", "' + char(39) + '")); //Format placeName
-                q.InsertIntoAddAssignment = strInsertIntoAddTableAssignments2;   //Insert value for placeName as given in the parameter
+                strPlaceIdAssignment[1] = placeId;      //Insert value for placeId as given in the parameter
+                q.InsertIntoAddAssignment = strPlaceIdAssignment;
+                strNameAssignment[1] = string.Format("N'{0}'", placeName.Replace("'", "' + char(39) + '")); //Format placeName
+                q.InsertIntoAddAssignment = strNameAssignment;   //Insert value for placeName as given in the parameter
                 string strLanguageValue = (string)(comboBoxInfoLanguage.SelectedItem as ComboBoxItem).DataContext;
                 if (strLanguageValue == string.Empty)
                 {
                     SetError(null, Properties.Resources.ErrMissingLanguage);
                     return -1;
                 }
-                strInsertIntoAddTableAssignments4[1] = string.Format("'{0}'", strLanguageValue); //Add LanguageCode
-                q.InsertIntoAddAssignment = strInsertIntoAddTableAssignments4;
+                strLanguageCodeAssignment[1] = string.Format("'{0}'", strLanguageValue); //Add LanguageCode
+                q.InsertIntoAddAssignment = strLanguageCodeAssignment;
 
                 m_DatabaseQuery.m_Queries.Add(q);
-                DiversityDatabaseQuery.Query q2 = new DiversityDatabaseQuery.Query();
-                q2.SelectAddOption = "SCOPE_IDENTITY() AS [SCOPE_IDENTITY]";
-                m_DatabaseQuery.m_Queries.Add(q2);
+                DiversityDatabaseQuery.Query qScopeIdentity = new DiversityDatabaseQuery.Query();
+                qScopeIdentity.SelectAddOption = "SCOPE_IDENTITY() AS [SCOPE_IDENTITY]";
+                m_DatabaseQuery.m_Queries.Add(qScopeIdentity);
                 m_DataSet = m_DatabaseQuery.Query();
 
                 if (m_DataSet.Tables.Count <= 0)
@@ -63,8 +63,8 @@ namespace DiversityGazetteer
                 int nameId = Convert.ToInt32(m_DataSet.Tables[0].Rows[0][0]);
 
                 // Write ProjectID to DB
-                strLanguageValue = (string)(comboBoxProject.SelectedItem as ComboBoxItem).DataContext;
-                if (strLanguageValue == string.Empty)
+                string strProjectValue = (string)(comboBoxProject.SelectedItem as ComboBoxItem).DataContext;
+                if (strProjectValue == string.Empty)
                 {
                     return nameId;
                 }
@@ -73,10 +73,10 @@ namespace DiversityGazetteer
                 DiversityDatabaseQuery.Query query = new DiversityDatabaseQuery.Query();
                 query = new DiversityDatabaseQuery.Query();
                 query.InsertIntoAddTable = "GeoProject";
-                strInsertIntoAddTableAssignments3[1] = nameId.ToString();
-                query.InsertIntoAddAssignment = strInsertIntoAddTableAssignments3;
-                strInsertIntoAddTableAssignments5[1] = strLanguageValue;
-                query.InsertIntoAddAssignment = strInsertIntoAddTableAssignments5;
+                strNameIdAssignment[1] = nameId.ToString();
+                query.InsertIntoAddAssignment = strNameIdAssignment;
+                strProjectIdAssignment[1] = strProjectValue;
+                query.InsertIntoAddAssignment = strProjectIdAssignment;
 
                 m_DatabaseQuery.m_Queries.Add(query);
                 m_DataSet = m_DatabaseQuery.Query();
@@ -370,9 +370,9 @@ namespace DiversityGazetteer
                     m_DataSet = m_DatabaseQuery.Query(string.Format(StrQueryGetGeoPlaceTypes, placeID));
                     if (m_DataSet.Tables[0].Rows.Count > 0)
                     {
-                        for (int iLanguage = 0; iLanguage < m_DataSet.Tables[0].Rows.Count; iLanguage++)
+                        for (int iPlaceType = 0; iPlaceType < m_DataSet.Tables[0].Rows.Count; iPlaceType++)
                         {
-                            listBoxInfoMorePlaceTypes.Items.Add(m_DataSet.Tables[0].Rows[iLanguage][0].ToString());
+                            listBoxInfoMorePlaceTypes.Items.Add(m_DataSet.Tables[0].Rows[iPlaceType][0].ToString());
                         }
                     }
                 }

@@ -159,20 +159,20 @@ namespace DiversityGazetteer
                     return;
                 }
 
-                bool NoChange = false;
-                // NoChange is true only when the map returns objects and the first one carries
+                bool HasGeometry = false;
+                // HasGeometry is true only when the map returns objects and the first one carries
                 // geometry; in that case the geography update is offered after the name data is
                 // saved, instead of asking about missing changes.
                 if (m_WpfControl.WpfGetGeoObjects(out m_GeoObjects) && m_GeoObjects[0].GeometryData != string.Empty)
                 {
-                    NoChange = true;
+                    HasGeometry = true;
                 }
 
                 // A red save item means an edit handler has flagged unsaved changes; without that
                 // flag and without map geometry, the user must confirm before anything is written.
                 if (menuItemSave.Background != Brushes.Red)
                 {
-                    if (!NoChange)
+                    if (!HasGeometry)
                     {
                         if (!SetRequest(Properties.Resources.StrNoChanges)) return;
                     }
@@ -195,7 +195,7 @@ namespace DiversityGazetteer
                 // Name data is written before the geography, so a refused geography prompt still
                 // keeps the name edits.
                 UpdateNameDataEntry();
-                if (NoChange)
+                if (HasGeometry)
                 {
                     if (SetRequest(Properties.Resources.StrUpdateGeography))
                     { UpdatePlaceGeography(m_GeoObjects[0].GeometryData, labelPlaceIDValue.Content.ToString()); }
@@ -230,9 +230,9 @@ namespace DiversityGazetteer
                     if (oListBoxItem == null || listBoxResults.Items.Count <= 1) return;
                     if (oListBoxItem.DataContext != null)
                     {
-                        GazetteerItem oGazzetteerItem = oListBoxItem.DataContext as GazetteerItem;
-                        int i = oGazzetteerItem.PlaceID;
-                        string s = oGazzetteerItem.Name;
+                        GazetteerItem oGazetteerItem = oListBoxItem.DataContext as GazetteerItem;
+                        int i = oGazetteerItem.PlaceID;
+                        string s = oGazetteerItem.Name;
                         SetSuperiorPlace(labelPlaceIDValue.Content as string, s, i);
                         // The superior list is reloaded so the new parent shows at once.
                         SearchSuperiorNamesList(labelNameIDValue.Content as string);
@@ -493,15 +493,15 @@ namespace DiversityGazetteer
             if (labelPlaceIDValue.Content != null)
             {
                 string s_PlaceID = labelPlaceIDValue.Content.ToString();
-                int i_PlaceID = SetupAddNameQuery(textBoxNameValue.Text, s_PlaceID);
+                int i_NameID = SetupAddNameQuery(textBoxNameValue.Text, s_PlaceID);
                 // A negative result means the name was not added; only on success are the button
                 // disabled, the names reloaded and the project settings saved for the returned ID.
-                if (i_PlaceID >= 0)
+                if (i_NameID >= 0)
                 {
                     buttonAddName.IsEnabled = false;
                     buttonAddName.Opacity = 0.5;
                     SearchAllNamesOfPlace(s_PlaceID);
-                    SaveProjectSettings(i_PlaceID.ToString());
+                    SaveProjectSettings(i_NameID.ToString());
                     ResetButtonSavePlace();
                 }
             }

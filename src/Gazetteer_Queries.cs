@@ -228,38 +228,38 @@ namespace DiversityGazetteer
                         foreach (System.Data.DataRow r in m_DataSet.Tables[0].Rows)
                         {
                             System.Windows.Controls.ListBoxItem Item = new System.Windows.Controls.ListBoxItem();
-                            GazetteerItem li = new GazetteerItem();
-                            li.Latitude = 999;
-                            li.Longitude = 999;
-                            li.Name = r[0].ToString();
-                            li.PlaceType = r[1].ToString();
-                            li.NameID = (int)r[2];
-                            li.PlaceID = (int)r[3];
+                            GazetteerItem NameItem = new GazetteerItem();
+                            NameItem.Latitude = 999;
+                            NameItem.Longitude = 999;
+                            NameItem.Name = r[0].ToString();
+                            NameItem.PlaceType = r[1].ToString();
+                            NameItem.NameID = (int)r[2];
+                            NameItem.PlaceID = (int)r[3];
                             try
                             {
-                                li.LanguageCode = r[4].ToString();
+                                NameItem.LanguageCode = r[4].ToString();
                             }
                             catch
                             {
                             }
                             try
                             {
-                                li.Latitude = (double)r[5];
+                                NameItem.Latitude = (double)r[5];
                             }
                             catch { }
                             try
                             {
-                                li.Longitude = (double)r[6];
+                                NameItem.Longitude = (double)r[6];
                             }
                             catch { }
-                            if (li.Latitude != 999 && li.Longitude != 999)
+                            if (NameItem.Latitude != 999 && NameItem.Longitude != 999)
                             {
                                 WpfSamplingPlotPage.GeoObject GO = default(WpfSamplingPlotPage.GeoObject);
-                                GO = CreateGeoObject(li.NameID.ToString(), li.Name, r[7].ToString());
-                                li.Geo = GO;
+                                GO = CreateGeoObject(NameItem.NameID.ToString(), NameItem.Name, r[7].ToString());
+                                NameItem.Geo = GO;
                             }
-                            Item.Content = "- " + li.Name;
-                            Item.DataContext = li;
+                            Item.Content = "- " + NameItem.Name;
+                            Item.DataContext = NameItem;
                             listBoxHierarchyBelow.Items.Add(Item);
                         }
                     }
@@ -351,10 +351,10 @@ namespace DiversityGazetteer
                 }
                 PlaceTypePair[1] = string.Format("'{0}'", PlaceType);
                 Query.InsertIntoAddAssignment = PlaceTypePair;
-                DiversityDatabaseQuery.Query qsi = new DiversityDatabaseQuery.Query();
-                qsi.SelectAddOption = "SCOPE_IDENTITY() AS [SCOPE_IDENTITY]";
+                DiversityDatabaseQuery.Query QueryScopeIdentity = new DiversityDatabaseQuery.Query();
+                QueryScopeIdentity.SelectAddOption = "SCOPE_IDENTITY() AS [SCOPE_IDENTITY]";
                 m_DatabaseQuery.m_Queries.Add(Query);
-                m_DatabaseQuery.m_Queries.Add(qsi);
+                m_DatabaseQuery.m_Queries.Add(QueryScopeIdentity);
                 m_DataSet = m_DatabaseQuery.Query();
                 if (m_DataSet.Tables.Count <= 0)
                 {
@@ -375,7 +375,7 @@ namespace DiversityGazetteer
                 Query.InsertIntoAddAssignment = LanguageCodePair;
 
                 m_DatabaseQuery.m_Queries.Add(Query);
-                m_DatabaseQuery.m_Queries.Add(qsi);
+                m_DatabaseQuery.m_Queries.Add(QueryScopeIdentity);
                 m_DataSet = m_DatabaseQuery.Query();
                 if (m_DataSet.Tables.Count <= 0)
                 {
@@ -388,14 +388,14 @@ namespace DiversityGazetteer
                 foreach (System.Windows.Controls.ListBoxItem ListItem in this.listBoxProjects.Items)
                 {
                     m_DatabaseQuery.m_Queries.Clear();
-                    LanguageCode = ListItem.DataContext.ToString();
-                    if (LanguageCode == string.Empty)
+                    string ProjectID = ListItem.DataContext.ToString();
+                    if (ProjectID == string.Empty)
                         return true;
                     Query = new DiversityDatabaseQuery.Query();
                     Query.InsertIntoAddTable = "GeoProject";
                     NameIDPair[1] = NameID.ToString();
                     Query.InsertIntoAddAssignment = NameIDPair;
-                    ProjectIDPair[1] = LanguageCode;
+                    ProjectIDPair[1] = ProjectID;
                     Query.InsertIntoAddAssignment = ProjectIDPair;
                     m_DatabaseQuery.m_Queries.Add(Query);
                     m_DataSet = m_DatabaseQuery.Query();
@@ -534,8 +534,8 @@ namespace DiversityGazetteer
                 }
                 string[] TablePairGN = { "GeoName", "GN" };
                 string[] TablePairGP = { "GeoPlace", "GP" };
-                string[] ConditionPair1 = { "GN.PlaceID", "=", "GP.PlaceID" };
-                string[] ConditionPair2 = { "GP.PlaceID", "=", "" };
+                string[] JoinConditionPair = { "GN.PlaceID", "=", "GP.PlaceID" };
+                string[] PlaceIdConditionPair = { "GP.PlaceID", "=", "" };
                 m_DatabaseQuery.m_Queries.Clear();
                 DiversityDatabaseQuery.Query Query = new DiversityDatabaseQuery.Query();
                 Query.SelectAddOption = "COUNT";
@@ -543,9 +543,9 @@ namespace DiversityGazetteer
                 Query.FromAddTable = TablePairGN;
                 Query.FromAddTable = TablePairGP;
                 Query.WhereAddOperator = "AND";
-                Query.WhereAddOperation = ConditionPair1;
-                ConditionPair2[2] = placeID;
-                Query.WhereAddOperation = ConditionPair2;
+                Query.WhereAddOperation = JoinConditionPair;
+                PlaceIdConditionPair[2] = placeID;
+                Query.WhereAddOperation = PlaceIdConditionPair;
                 m_DatabaseQuery.m_Queries.Add(Query);
                 m_DataSet = m_DatabaseQuery.Query();
                 int iNames = Convert.ToInt32(m_DataSet.Tables[0].Rows[0][0].ToString());
@@ -666,8 +666,8 @@ namespace DiversityGazetteer
         {
             string[] TablePairGN = { "GeoName", "GN" };
             string[] TablePairGP = { "GeoPlace", "GP" };
-            string[] ConditionPair1 = { "GN.NameID", ">", "0" };
-            string[] ConditionPair2 = { "GP.PlaceID", "=", "GN.PlaceID" };
+            string[] NameIdConditionPair = { "GN.NameID", ">", "0" };
+            string[] JoinConditionPair = { "GP.PlaceID", "=", "GN.PlaceID" };
             string[] OrderPair = { "GN.NameID", "" };
             m_DatabaseQuery.m_Queries.Clear();
             DiversityDatabaseQuery.Query Query = new DiversityDatabaseQuery.Query();
@@ -688,7 +688,7 @@ namespace DiversityGazetteer
                     Query.SelectAddElement = "GP.Geography.EnvelopeCenter().Lat AS Latitude";
                     Query.SelectAddElement = "GP.Geography.EnvelopeCenter().Long AS Longitude";
                     Query.SelectAddElement = "GN.LanguageCode";
-                    ConditionPair1[2] = m_LastNameIdShown.ToString();
+                    NameIdConditionPair[2] = m_LastNameIdShown.ToString();
                     Query.OrderByAddOrder = OrderPair;
                     break;
                 case QueryType.PlacesDesc:
@@ -702,8 +702,8 @@ namespace DiversityGazetteer
                     Query.SelectAddElement = "GP.Geography.EnvelopeCenter().Lat AS Latitude";
                     Query.SelectAddElement = "GP.Geography.EnvelopeCenter().Long AS Longitude";
                     Query.SelectAddElement = "GN.LanguageCode";
-                    ConditionPair1[1] = "<";
-                    ConditionPair1[2] = m_FirstNameIdShown.ToString();
+                    NameIdConditionPair[1] = "<";
+                    NameIdConditionPair[2] = m_FirstNameIdShown.ToString();
                     OrderPair[1] = "DESC";
                     Query.OrderByAddOrder = OrderPair;
                     break;
@@ -711,8 +711,8 @@ namespace DiversityGazetteer
             Query.FromAddTable = TablePairGN;
             Query.FromAddTable = TablePairGP;
             Query.WhereAddOperator = "AND";
-            Query.WhereAddOperation = ConditionPair2;
-            Query.WhereAddOperation = ConditionPair1;
+            Query.WhereAddOperation = JoinConditionPair;
+            Query.WhereAddOperation = NameIdConditionPair;
             SetupQuerySearch(Query);
             SetupQueryCoords(Query);
             SetupQueryPlace(Query);
@@ -726,20 +726,20 @@ namespace DiversityGazetteer
 
         private void SetupQuerySearch(DiversityDatabaseQuery.Query query)
         {
-            string[] Condition1 = { "GN.Name", "", "" };
+            string[] Condition = { "GN.Name", "", "" };
             if (this.gridQuerySearch.Visibility == System.Windows.Visibility.Visible)
             {
                 if ((string)this.labelCondSearch.Content == "~")
                 {
-                    Condition1[1] = "LIKE";
-                    Condition1[2] = string.Format("N'%{0}%'", this.textBoxSearch.Text.Replace("'", "' + char(39) + '"));
+                    Condition[1] = "LIKE";
+                    Condition[2] = string.Format("N'%{0}%'", this.textBoxSearch.Text.Replace("'", "' + char(39) + '"));
                 }
                 else
                 {
-                    Condition1[1] = (string)this.labelCondSearch.Content;
-                    Condition1[2] = string.Format("N'{0}'", this.textBoxSearch.Text.Replace("'", "' + char(39) + '"));
+                    Condition[1] = (string)this.labelCondSearch.Content;
+                    Condition[2] = string.Format("N'{0}'", this.textBoxSearch.Text.Replace("'", "' + char(39) + '"));
                 }
-                query.WhereAddOperation = Condition1;
+                query.WhereAddOperation = Condition;
             }
         }
 
