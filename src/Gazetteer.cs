@@ -34,7 +34,6 @@ namespace DiversityGazetteer
             {
                 m_DatabaseQuery.m_Queries.Clear();
                 DiversityDatabaseQuery.Query q = new DiversityDatabaseQuery.Query();
-                q = new DiversityDatabaseQuery.Query();
                 q.InsertIntoAddTable = "GeoName";
                 strPlaceIdAssignment[1] = placeId;      //Insert value for placeId as given in the parameter
                 q.InsertIntoAddAssignment = strPlaceIdAssignment;
@@ -71,7 +70,6 @@ namespace DiversityGazetteer
 
                 m_DatabaseQuery.m_Queries.Clear();
                 DiversityDatabaseQuery.Query query = new DiversityDatabaseQuery.Query();
-                query = new DiversityDatabaseQuery.Query();
                 query.InsertIntoAddTable = "GeoProject";
                 strNameIdAssignment[1] = nameId.ToString();
                 query.InsertIntoAddAssignment = strNameIdAssignment;
@@ -189,8 +187,7 @@ namespace DiversityGazetteer
                     return;
                 }
 
-                getSuperiorPlaceId = string.Format(StrQuerySetSuperiorPlaceId, superiorPlaceId, placeID);
-                m_DataSet = m_DatabaseQuery.Query(getSuperiorPlaceId);
+                m_DataSet = m_DatabaseQuery.Query(string.Format(StrQuerySetSuperiorPlaceId, superiorPlaceId, placeID));
             }
             catch (Exception ex)
             {
@@ -224,8 +221,7 @@ namespace DiversityGazetteer
                     return;
                 }
 
-                getSuperiorPlaceId = string.Format(StrQuerySetSuperiorPlaceId, "NULL", placeID);
-                m_DataSet = m_DatabaseQuery.Query(getSuperiorPlaceId);
+                m_DataSet = m_DatabaseQuery.Query(string.Format(StrQuerySetSuperiorPlaceId, "NULL", placeID));
             }
             catch (Exception ex)
             {
@@ -724,7 +720,6 @@ namespace DiversityGazetteer
                 Int32 latIdx = -1;
                 Int32 lonIdx = -1;
                 Int32 languageCodeIdx = -1;
-                int Idx = 1;
 
                 if (dataSet.Tables.Count != 1)
                 {
@@ -793,7 +788,6 @@ namespace DiversityGazetteer
                     GazetteerItem gazetteerItem = new GazetteerItem();
                     gazetteerItem.Latitude = 999;
                     gazetteerItem.Longitude = 999;
-                    string nameId = string.Empty;
                     if (nameIdIdx >= 0)
                     {
                         gazetteerItem.NameID = (int)row[nameIdIdx];
@@ -851,10 +845,7 @@ namespace DiversityGazetteer
                         if (geoIdx >= 0 && row[geoIdx].ToString() != "Null")    //add geodata
                         {
                             item.Content = item.Content + string.Format(" ({0},{1})", gazetteerItem.Latitude.ToString("F3", CultureInfo.InvariantCulture), gazetteerItem.Longitude.ToString("F3", CultureInfo.InvariantCulture));
-                            WpfSamplingPlotPage.GeoObject gObj = new WpfSamplingPlotPage.GeoObject();
-                            nameId = gazetteerItem.NameID.ToString();
-                            gObj = CreateGeoObject(nameId, gazetteerItem.Name, row[geoIdx].ToString());
-                            gazetteerItem.Geo = gObj;
+                            gazetteerItem.Geo = CreateGeoObject(gazetteerItem.NameID.ToString(), gazetteerItem.Name, row[geoIdx].ToString());
                             item.DataContext = gazetteerItem;
                         }
                         else
@@ -873,7 +864,6 @@ namespace DiversityGazetteer
                             m_EndIndex++;
                             listBox.Items.Add(item);
                         }
-                        Idx++;
                     }
                 }
                 if (m_FirstNameIdShown > m_LastNameIdShown)

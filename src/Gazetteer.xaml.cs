@@ -231,9 +231,7 @@ namespace DiversityGazetteer
                     if (oListBoxItem.DataContext != null)
                     {
                         GazetteerItem oGazetteerItem = oListBoxItem.DataContext as GazetteerItem;
-                        int i = oGazetteerItem.PlaceID;
-                        string s = oGazetteerItem.Name;
-                        SetSuperiorPlace(labelPlaceIDValue.Content as string, s, i);
+                        SetSuperiorPlace(labelPlaceIDValue.Content as string, oGazetteerItem.Name, oGazetteerItem.PlaceID);
                         // The superior list is reloaded so the new parent shows at once.
                         SearchSuperiorNamesList(labelNameIDValue.Content as string);
                     }
@@ -306,7 +304,7 @@ namespace DiversityGazetteer
                 // Past the last entry nothing more is loaded; the cursor is reset here as well,
                 // even though the finally block does the same.
                 if (IsQueryBottom())
-                { windowGazetteer.Cursor = Cursors.Arrow; ; return; }
+                { windowGazetteer.Cursor = Cursors.Arrow; return; }
                 // The next page starts right after the last entry already shown.
                 m_StartIndex = m_EndIndex + 1;
                 m_DataSet = SetupQuery(QueryType.Places);
@@ -544,9 +542,7 @@ namespace DiversityGazetteer
                     // as preferred again.
                     if (oListBoxItem == null || oList.Items.Count <= 1) return;
                     // Each alias item keeps its name ID in DataContext and its text in Content.
-                    int i = (int)oListBoxItem.DataContext;
-                    string s = (string)oListBoxItem.Content;
-                    SetNameAsPreferred(i, s);
+                    SetNameAsPreferred((int)oListBoxItem.DataContext, (string)oListBoxItem.Content);
                 }
             }
             catch (Exception ex)
@@ -561,11 +557,10 @@ namespace DiversityGazetteer
                 if (oList.SelectedItem == null) return;
                 ListBoxItem oListBoxItem = (ListBoxItem)oList.SelectedItem;
                 if (oListBoxItem == null || oList.Items.Count <= 0) return;
-                int i = (int)oListBoxItem.DataContext;
                 // Leading marker characters are trimmed from the displayed alias before it goes
                 // into the edit box.
                 textBoxNameValue.Text = oListBoxItem.Content.ToString().TrimStart(TrimChars);
-                UpdateOtherNameDataEntry(i.ToString());
+                UpdateOtherNameDataEntry(oListBoxItem.DataContext.ToString());
                 ResetButtonSavePlace();
             }
             catch (Exception ex)

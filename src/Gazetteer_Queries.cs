@@ -93,11 +93,9 @@ namespace DiversityGazetteer
         {
             try
             {
-                string strQueryUpdate = StrQueryUpdateHierarchyCache;
                 m_DatabaseQuery.QueryTimeout = 5000;
-                m_DatabaseQuery.Query(strQueryUpdate);
-                strQueryUpdate = StrQueryUpdateHierarchyCacheAddHierarchyList;
-                m_DatabaseQuery.Query(strQueryUpdate);
+                m_DatabaseQuery.Query(StrQueryUpdateHierarchyCache);
+                m_DatabaseQuery.Query(StrQueryUpdateHierarchyCacheAddHierarchyList);
                 m_WpfControl.DoEvents();
             }
             catch (Exception ex)
@@ -128,9 +126,8 @@ namespace DiversityGazetteer
         {
             try
             {
-                string strQueryUpdate = StrQuerySetHierarchyIncludeContinent;
                 m_DatabaseQuery.QueryTimeout = 5;
-                m_DatabaseQuery.Query(strQueryUpdate);
+                m_DatabaseQuery.Query(StrQuerySetHierarchyIncludeContinent);
                 m_WpfControl.DoEvents();
             }
             catch (Exception ex)
@@ -143,9 +140,8 @@ namespace DiversityGazetteer
         {
             try
             {
-                string strQueryUpdate = StrQuerySetHierarchyExcludeContinent;
                 m_DatabaseQuery.QueryTimeout = 5;
-                m_DatabaseQuery.Query(strQueryUpdate);
+                m_DatabaseQuery.Query(StrQuerySetHierarchyExcludeContinent);
                 m_WpfControl.DoEvents();
             }
             catch (Exception ex)
@@ -254,9 +250,7 @@ namespace DiversityGazetteer
                             catch { }
                             if (NameItem.Latitude != 999 && NameItem.Longitude != 999)
                             {
-                                WpfSamplingPlotPage.GeoObject GO = default(WpfSamplingPlotPage.GeoObject);
-                                GO = CreateGeoObject(NameItem.NameID.ToString(), NameItem.Name, r[7].ToString());
-                                NameItem.Geo = GO;
+                                NameItem.Geo = CreateGeoObject(NameItem.NameID.ToString(), NameItem.Name, r[7].ToString());
                             }
                             Item.Content = "- " + NameItem.Name;
                             Item.DataContext = NameItem;
@@ -758,7 +752,7 @@ namespace DiversityGazetteer
                 VariableConditionPair[2] = string.Format(VariableConditionPair[2], this.textBoxLon.Text.Replace("'", "''"), this.textBoxLat.Text.Replace("'", "''"));
                 QuerySetVariable.SetAddAssignment = VariableConditionPair;
                 m_DatabaseQuery.m_Queries.Add(QuerySetVariable);
-                double dDistance = Convert.ToDouble("1", System.Globalization.CultureInfo.InvariantCulture);
+                double dDistance = 1;
                 if (this.textBoxDist.Text != string.Empty)
                     dDistance = Convert.ToDouble(this.textBoxDist.Text, System.Globalization.CultureInfo.InvariantCulture);
                 DistanceConditionPair[1] = (string)this.labelCondDistance.Content;
@@ -822,7 +816,7 @@ namespace DiversityGazetteer
             if (this.gridQueryPlaceID.Visibility == System.Windows.Visibility.Visible && CheckNumericInput(textBoxQueryPlaceID))
             {
                 Condition[1] = (string)this.labelCondQueryPlaceID.Content;
-                Condition[2] = string.Format("{0}", this.textBoxQueryPlaceID.Text);
+                Condition[2] = this.textBoxQueryPlaceID.Text;
                 query.WhereAddOperation = Condition;
             }
         }
@@ -833,7 +827,7 @@ namespace DiversityGazetteer
             if (this.gridQueryNameID.Visibility == System.Windows.Visibility.Visible && CheckNumericInput(textBoxQueryNameID))
             {
                 Condition[1] = (string)this.labelCondQueryNameID.Content;
-                Condition[2] = string.Format("{0}", this.textBoxQueryNameID.Text);
+                Condition[2] = this.textBoxQueryNameID.Text;
                 query.WhereAddOperation = Condition;
             }
         }
