@@ -83,7 +83,7 @@ namespace DiversityGazetteer
                 if (this.textBoxMaxHits.Text == string.Empty)
                 {
                     // An empty box means the default limit of 20.
-                    this.m_NumberOfResults = Convert.ToInt32(NumberOfResults);
+                    this.m_NumberOfResults = NumberOfResults;
                 }
                 else
                 {

@@ -289,7 +289,7 @@ namespace DiversityDatabaseQuery
         {
             if (m_Table == string.Empty) return string.Empty;
 
-            return "UPDATE " + m_Table;
+            return StrUpdate + StrBlank + m_Table;
         }
 		internal string m_Table = string.Empty;   
     }
@@ -305,7 +305,7 @@ namespace DiversityDatabaseQuery
         {
             if (m_Table == string.Empty) return string.Empty;
 
-            return "DELETE " + m_Table;
+            return StrDelete + StrBlank + m_Table;
 		}
 		internal string m_Table = string.Empty;   
     }
